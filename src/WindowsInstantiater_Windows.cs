@@ -1,0 +1,6 @@
+/// <summary>
+/// Each value indexes prefabPaths and prefabParents. SELECT_FLAG is index 0.
+/// </summary>
+public enum WindowsInstantiater_Windows {
+    SELECT_FLAG,
+}
