@@ -75,7 +75,7 @@ public class Achieve : MonoBehaviour
 
     public void GetReward()
     {
-        if (typeReward == AchieveManager.TypeRewardAchieve.Gold)
+        if (typeReward == AchieveManager.TypeRewardAchieve.Money)
         {
             RewardedVideoController.Instance.AddCurrency(rewards[rewardNum]);
             RewardedVideoController.Instance.aSource.PlayOneShot(RewardedVideoController.Instance.addRewardSound);
@@ -179,7 +179,7 @@ public class Achieve : MonoBehaviour
         //RewardIcon
         if (currencyIcon != null)
         {
-            if (this.typeReward == AchieveManager.TypeRewardAchieve.Gold)
+            if (this.typeReward == AchieveManager.TypeRewardAchieve.Money)
                 currencyIcon.sprite2D = isCanGet ? AchieveManager.Instance.spriteMoney : AchieveManager.Instance.spriteMoneyOff;
             else
                 currencyIcon.sprite2D = isCanGet ? AchieveManager.Instance.spriteCrystal : AchieveManager.Instance.spriteCrystalOff;

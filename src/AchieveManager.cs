@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using System;
-using UnityEngine.Advertisements;
 
 [System.Serializable]
 public class ChangeableAchieveSettings

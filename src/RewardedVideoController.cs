@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public enum TypeOfLock { Simple, Shop };
-public enum TypeOfReward { Free, Video };
 
 /// <summary>
 /// Scene singleton that owns lock dialogs, rewards and the saved currency balance. Instance is set

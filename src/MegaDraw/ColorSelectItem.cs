@@ -16,7 +16,7 @@ namespace MegaDraw
         public UILabel colorIndexLabelUI;
 
         [Header("LockItem")]
-        public MegaDraw.LockItem lockItem;
+        public LockItem lockItem;
 
         public void Init(int _colorIndex, Color _color)
         {

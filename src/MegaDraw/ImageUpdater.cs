@@ -47,7 +47,7 @@ namespace MegaDraw
         /// </summary>
         public void CheckTimeUpdate()
         {
-            if (mc.cameraState != MainController_CameraState.Full)
+            if (mc.cameraState != MainController_CameraState.ShowImage)
             {
                 timeUpdate = basicTimeUpdate;
             }
@@ -282,7 +282,7 @@ namespace MegaDraw
 
             // The full view and image selection request all 1024 tiles; otherwise the 3x3 block
             // around the centre tile, fewer at the edges.
-            if (mc.cameraState == MainController_CameraState.Full ||
+            if (mc.cameraState == MainController_CameraState.ShowImage ||
                 mc.state == MainController_State.ImageSelect)
             {
                 for (int i = 0; i < 1024; i++)
@@ -362,7 +362,7 @@ namespace MegaDraw
         /// </summary>
         public string ArrayIntToString(int[] ints)
         {
-            if(mc.cameraState == MainController_CameraState.Full)
+            if(mc.cameraState == MainController_CameraState.ShowImage)
             {
                 return prepareString_fieldSprite_Full;
             }

@@ -293,7 +293,7 @@ namespace TortaVo
             _spriteObjects = new GameObject[BlockCountY];
             for ( int i = 0; i < BlockCountY; i++ )
             {
-                _spriteObjects[i] = PoolManager.GetObject("EmptySprite");
+                _spriteObjects[i] = PoolManager.GetObject("EmptySprite", Vector3.zero, Quaternion.identity);
             }
             _cutter = new Cutter();
 
@@ -444,7 +444,7 @@ namespace TortaVo
             _spriteObjects = new GameObject[BlockCountY];
             for (int i = 0; i < BlockCountY; i++)
             {
-                _spriteObjects[i] = PoolManager.GetObject("EmptySprite");
+                _spriteObjects[i] = PoolManager.GetObject("EmptySprite", Vector3.zero, Quaternion.identity);
             }
 
             _cutter = new Cutter();
@@ -683,7 +683,7 @@ namespace TortaVo
                 _labels[i] = new GameObject[BlockCountX];
                 for ( int j = 0; j < positions.Length; j++ )
                 {
-                    _labels[i][j] = PoolManager.GetObject( TextMeshPrefabName );
+                    _labels[i][j] = PoolManager.GetObject( TextMeshPrefabName, Vector3.zero, Quaternion.identity );
 
                     TextMesh textMesh = _labels[i][j].GetComponent<TextMesh>();
                     _labels[i][j].transform.SetParent( LabelsSpawner );
