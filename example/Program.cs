@@ -47,9 +47,8 @@ namespace Example
                         waitUntil = clock.Elapsed.TotalSeconds + seconds;
                     }
                 }
-                FeedTouches();
                 double now = clock.Elapsed.TotalSeconds;
-                Host.Frame((float)(now - last));
+                Step((float)(now - last));
                 last = now;
                 Thread.Sleep(Math.Max(0, (int)((FrameSeconds - (clock.Elapsed.TotalSeconds - now)) * 1000)));
             }
@@ -119,7 +118,9 @@ namespace Example
                     .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
                 if (m == null) continue;
                 object[] a = arg == null ? null : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
-                Console.WriteLine(m.Invoke(c, a) is System.Collections.IEnumerator e ? c.StartCoroutine(e) + "" : "sent " + method);
+                object result = m.Invoke(c, a);
+                if (result is System.Collections.IEnumerator e) ((MonoBehaviour)c).StartCoroutine(e);
+                Console.WriteLine("sent " + method);
                 return;
             }
             throw new ArgumentException("no method " + method + " on " + go.name);
@@ -131,6 +132,13 @@ namespace Example
             if (typeof(Component).IsAssignableFrom(type)) return Find(arg).GetComponent(type);
             if (type.IsEnum) return Enum.Parse(type, arg);
             return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>One frame: the held touches, then the engine's frame.</summary>
+        public static void Step(float deltaTime)
+        {
+            FeedTouches();
+            Host.Frame(deltaTime);
         }
 
         static void FeedTouches()
