@@ -14,6 +14,12 @@ namespace UnityEngine
         {
             return new AudioClip { name = name, length = length };
         }
+
+        /// <summary>The engine's form: the length is lengthSamples / frequency (no samples are kept).</summary>
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return Create(name, (float)lengthSamples / frequency);
+        }
     }
 
     /// <summary>Nothing is heard: what plays is printed ("[sound] ...") and kept in History.</summary>
