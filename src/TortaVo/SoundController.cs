@@ -44,6 +44,8 @@ namespace TortaVo
             GameManager.OnWinSound += PlaySound;
             UIController.OnPlaySound += PlaySound;
             PictureImporter.OnSoundPlay += PlaySound;
+            PictureImporter.OnWrongColor += PlaySound;
+            HintTimer.OnSoundPlay += PlaySound;
         }
 
         void OnDisable()
@@ -51,6 +53,8 @@ namespace TortaVo
             GameManager.OnWinSound -= PlaySound;
             UIController.OnPlaySound -= PlaySound;
             PictureImporter.OnSoundPlay -= PlaySound;
+            PictureImporter.OnWrongColor -= PlaySound;
+            HintTimer.OnSoundPlay -= PlaySound;
         }
 
 
