@@ -93,6 +93,12 @@ namespace MegaDraw
 
         void Apply()
         {
+            for (int i = 0; i < ppItems.Count; i++)
+            {
+                LB_PlayerInfo p = leaderBoardData.players_info != null && i < leaderBoardData.players_info.Length ? leaderBoardData.players_info[i] : null;
+                if (p != null) ppItems[i].SetData(p.R, p.NN, p.C);
+                else ppItems[i].SetType(LeaderBoardItem_Type.EmptySpace);
+            }
         }
     }
 }
