@@ -11,6 +11,7 @@ public class IndicatorController : MonoBehaviour
     public GameObject[] indicators = new GameObject[0];
 
     private bool isDirty;
+    private bool isOn;
 
     private void Awake()
     {
@@ -29,16 +30,20 @@ public class IndicatorController : MonoBehaviour
             isDirty = true;
     }
 
+    /// <summary>
+    /// Claiming an achievement's last tier does not call UpdateIndicators (Achieve.UpdateUI returns
+    /// first), so shown indicators are checked again every frame.
+    /// </summary>
     private void LateUpdate()
     {
-        if (isDirty)
+        if (isDirty || isOn)
             CheckIndicators();
     }
 
     private void CheckIndicators()
     {
         isDirty = false;
-        bool isOn = AchieveManager.Instance != null && AchieveManager.Instance.IsHaveAchieveCanTake();
+        isOn = AchieveManager.Instance != null && AchieveManager.Instance.IsHaveAchieveCanTake();
         for (int i = 0; i < indicators.Length; i++)
         {
             indicators[i].SetActive(isOn);

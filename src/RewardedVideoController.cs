@@ -511,6 +511,7 @@ public class RewardedVideoController : MonoBehaviour
     public void CloseRewardDialog()
     {
         ClearTimeBasedItem();
+        AdMob.OnRewardedVideoShown -= PlayAddRewardSound;
         rewardDialogUI.SetActive(false);
         rewardDialogUIFree.SetActive(false);
         if (MegaDraw.MainController.Instance != null)
