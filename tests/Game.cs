@@ -22,6 +22,8 @@ namespace Tests
         /// <summary>Loads a scene on a new device (empty saves) unless keepSaves.</summary>
         public static void Load(string scene, bool keepSaves = false)
         {
+            Do("release");
+            Program.Step(Dt);
             Host.Reset();
             if (!keepSaves)
             {

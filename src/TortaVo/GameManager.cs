@@ -323,7 +323,7 @@ namespace TortaVo
                     }
                     // Runs for each threshold not yet reached, and with no null check, unlike the
                     // calls above.
-                    OnProgressUpdated(SizeEdges[0]);
+                    OnProgressUpdated(SizeEdges[0] - ProgressData.PicturesCreated);
                 }
                 SetGameProgressData(ProgressData);
             }

@@ -655,8 +655,8 @@ namespace TortaVo
                 _paletteSprites[i].GetComponent<UIDragScrollView>().scrollView = PaletteScrollView;
                 _paletteSprites[i].GetComponent<PaletteSprite>().Color = _palette[i];
                 _paletteSprites[i].GetComponent<PaletteSprite>().index = i;
-                _paletteSprites[i].GetComponentInChildren<UILabel>().text = ( i + 1 ).ToString();
-                _paletteSprites[i].GetComponentInChildren<UILabel>().depth = 100;
+                _paletteSprites[i].GetComponentInChildren<UILabel>(true).text = ( i + 1 ).ToString();
+                _paletteSprites[i].GetComponentInChildren<UILabel>(true).depth = 100;
             }
             // The first color is preselected so a tap can paint at once; an empty palette leaves
             // no current color.

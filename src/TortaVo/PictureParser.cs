@@ -29,8 +29,8 @@ namespace TortaVo
                 }
             }
 
-            // Passed by ref to GetFixedColors, which never writes to it, so it stays 0 and
-            // CellsToDraw ends up as the full block count.
+            // Passed by ref to GetFixedColors, which never writes to it; the empty blocks are
+            // counted below, so CellsToDraw is the count of blocks to paint.
             int counter = 0;
             if (!saveColors)
             {
@@ -146,6 +146,7 @@ namespace TortaVo
                     if (indexOfColor == -1 || Palette.Length == 0)
                     {
                         indexOfColor = -1;
+                        counter++;
                         PictureInfoMatrix[i][j] = new BlockInfo(true, indexOfColor);
                     }
                     else

@@ -70,6 +70,7 @@ namespace TortaVo
 
                 if (list.Contains(i))
                 {
+                    cell.DeleteButton.SetActive(true);
                     // Unequal counts mean the picture is unfinished; equal counts, including 0 and
                     // 0, count as finished.
                     if (_parameters.cellsToDraw[i] != _parameters.paintedCounter[i])
