@@ -79,7 +79,7 @@ namespace Tests
             for (int i = 0; i < pixels.Length; i++)
             {
                 int x = i % 2048, y = i / 2048;
-                pixels[i] = x < 1024 ? Color.white : y < 1024 ? new Color(1f, 0f, 0f) : new Color(0f, 0f, 1f);
+                pixels[i] = x < 1024 ? Color.white : y < 544 ? new Color(1f, 0f, 0f) : new Color(0f, 0f, 1f);
             }
             texture.SetPixels(pixels);
             picture = Path.Combine(Directory.CreateTempSubdirectory("picture").FullName, "picture.png");
