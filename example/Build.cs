@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Example
@@ -24,6 +25,35 @@ namespace Example
             UILabel label = Add<UILabel>(name, parent);
             label.text = text;
             return label;
+        }
+
+        /// <summary>A top object built asleep: its scripts wake when the builder activates the list, after its data is set.</summary>
+        public static GameObject Asleep(string name, List<GameObject> toWake)
+        {
+            GameObject go = Obj(name);
+            go.SetActive(false);
+            toWake.Add(go);
+            return go;
+        }
+
+        /// <summary>A prefab root: made a prefab before its scripts are added, so none of them wakes.</summary>
+        public static GameObject Prefab(string name)
+        {
+            return Host.MakePrefab(new GameObject(name));
+        }
+
+        /// <summary>An NGUI button: a click calls the method by name on the target's object.</summary>
+        public static GameObject Button(string name, Transform parent, Component target, string method)
+        {
+            GameObject go = Obj(name, parent);
+            go.AddComponent<ClickButton>().Set(target, method);
+            return go;
+        }
+
+        /// <summary>A placeholder sound clip of one second (the sounds are not part of the scripts).</summary>
+        public static AudioClip Clip(string name)
+        {
+            return AudioClip.Create(name, 1f);
         }
 
         /// <summary>A blank placeholder sprite (the art is not part of the scripts).</summary>

@@ -28,20 +28,20 @@ namespace Example
             SharedScene.Build();
             roots.Clear();
 
-            MainController mc = Root("MainController").AddComponent<MainController>();
-            ImageUpdater imageUpdater = Root("ImageUpdater").AddComponent<ImageUpdater>();
-            FirstConnect firstConnect = Root("FirstConnect").AddComponent<FirstConnect>();
-            ColorsController colorsController = Root("ColorsController").AddComponent<ColorsController>();
-            NumbersController numbersController = Root("NumbersController").AddComponent<NumbersController>();
-            PlayerSettings playerSettings = Root("PlayerSettings").AddComponent<PlayerSettings>();
-            MessagesController messagesController = Root("MessagesController").AddComponent<MessagesController>();
-            FlagSelectController flagSelectController = Root("FlagSelectController").AddComponent<FlagSelectController>();
-            SkinsController skinsController = Root("SkinsController").AddComponent<SkinsController>();
-            CameraMoveController cameraMoveController = Root("CameraMoveController").AddComponent<CameraMoveController>();
-            PaletteController paletteController = Root("PaletteController").AddComponent<PaletteController>();
-            SoundsController soundsController = Root("SoundsController").AddComponent<SoundsController>();
-            PixelPlayersController pixelPlayersController = Root("PixelPlayersController").AddComponent<PixelPlayersController>();
-            LeaderBoardController leaderBoardController = Root("LeaderBoardController").AddComponent<LeaderBoardController>();
+            MainController mc = B.Asleep("MainController", roots).AddComponent<MainController>();
+            ImageUpdater imageUpdater = B.Asleep("ImageUpdater", roots).AddComponent<ImageUpdater>();
+            FirstConnect firstConnect = B.Asleep("FirstConnect", roots).AddComponent<FirstConnect>();
+            ColorsController colorsController = B.Asleep("ColorsController", roots).AddComponent<ColorsController>();
+            NumbersController numbersController = B.Asleep("NumbersController", roots).AddComponent<NumbersController>();
+            PlayerSettings playerSettings = B.Asleep("PlayerSettings", roots).AddComponent<PlayerSettings>();
+            MessagesController messagesController = B.Asleep("MessagesController", roots).AddComponent<MessagesController>();
+            FlagSelectController flagSelectController = B.Asleep("FlagSelectController", roots).AddComponent<FlagSelectController>();
+            SkinsController skinsController = B.Asleep("SkinsController", roots).AddComponent<SkinsController>();
+            CameraMoveController cameraMoveController = B.Asleep("CameraMoveController", roots).AddComponent<CameraMoveController>();
+            PaletteController paletteController = B.Asleep("PaletteController", roots).AddComponent<PaletteController>();
+            SoundsController soundsController = B.Asleep("SoundsController", roots).AddComponent<SoundsController>();
+            PixelPlayersController pixelPlayersController = B.Asleep("PixelPlayersController", roots).AddComponent<PixelPlayersController>();
+            LeaderBoardController leaderBoardController = B.Asleep("LeaderBoardController", roots).AddComponent<LeaderBoardController>();
 
             mc.imageUpdater = imageUpdater;
             mc.firstConnect = firstConnect;
@@ -66,7 +66,7 @@ namespace Example
             };
 
             // ---- cameras: the sprite camera is the main one, the overlay cameras ride on it ----
-            GameObject camObject = Root("Main Camera");
+            GameObject camObject = B.Asleep("Main Camera", roots);
             camObject.tag = "MainCamera";
             camObject.transform.position = new Vector3(0, 0, -10);
             mc.cam_sprites = Cam(camObject, 18.2f);
@@ -75,7 +75,7 @@ namespace Example
             mc.cam_numbers = Cam(B.Obj("Camera_Numbers", camObject.transform), 18.2f);
             foreach (Camera c in new[] { mc.cam_pixelsGrid, mc.cam_pixelPlayers, mc.cam_numbers }) c.transform.localPosition = Vector3.zero;
 
-            GameObject previewObject = Root("PreviewCamera");
+            GameObject previewObject = B.Asleep("PreviewCamera", roots);
             previewObject.transform.position = new Vector3(0, 0, -10);
             Camera previewCam = Cam(previewObject, Edge);
             previewCam.enabled = false;
@@ -103,13 +103,13 @@ namespace Example
             List<Color> palette = colorsController.images[0].palette;
 
             // ---- the 1024 tiles, row by row from the top-left ----
-            GameObject spritePrefab = Prefab("SpritePart");
+            GameObject spritePrefab = B.Prefab("SpritePart");
             SpritePart partOfPrefab = spritePrefab.AddComponent<SpritePart>();
             partOfPrefab.mc = mc;
             partOfPrefab.spriteRenderer = spritePrefab.AddComponent<SpriteRenderer>();
             spritePrefab.AddComponent<BoxCollider>().size = new Vector3(TileSize, TileSize, 0.01f);
 
-            Transform spritesParent = Root("Picture").transform;
+            Transform spritesParent = B.Asleep("Picture", roots).transform;
             mc.spritePrefab = spritePrefab;
             mc.spritesParent = spritesParent;
             mc.sprites = new SpritePart[1024];
@@ -161,7 +161,7 @@ namespace Example
             for (int i = 0; i < skinsController.skinSprites.Length; i++) skinsController.skinSprites[i] = B.BlankSprite("Skin_" + i);
 
             // ---- other players' markers ----
-            GameObject ppPrefab = Prefab("PixelPlayerMarker");
+            GameObject ppPrefab = B.Prefab("PixelPlayerMarker");
             PixelPlayerItem marker = ppPrefab.AddComponent<PixelPlayerItem>();
             marker.offset = new Vector3(0, 0, -0.01f);
             marker.nickNameLabel = B.Add<TextMesh>("Marker_NickName", ppPrefab.transform);
@@ -178,7 +178,7 @@ namespace Example
             soundsController.paletteChangeColor = Sound("Sound_PaletteChangeColor", soundsController.transform);
 
             // ---- UI: its own camera far from the picture; the windows are open in the scene, Start closes them ----
-            Transform ui = Root("UI Root").transform;
+            Transform ui = B.Asleep("UI Root", roots).transform;
             GameObject uiCamObject = B.Obj("UI Camera", ui);
             uiCamObject.transform.localPosition = new Vector3(0, 0, -10);
             UICamera.currentCamera = Cam(uiCamObject, 1f);
@@ -194,14 +194,14 @@ namespace Example
             imageItem.countPlayersLabel = B.Label("ImageSelect_CountPlayers", imageItem.transform);
             imageItem.imageProgressLabel = B.Label("ImageSelect_Progress", imageItem.transform);
             imageItem.gameObject.AddComponent<ClickButton>().Set(imageItem, "SelectThisImage");
-            Button("ImageSelect_BtnLeaderBoard", mc.window_imageSelect.transform, leaderBoardController, "OpenLeaderBoard");
+            B.Button("ImageSelect_BtnLeaderBoard", mc.window_imageSelect.transform, leaderBoardController, "OpenLeaderBoard");
             mc.imageSelectItems = new[] { imageItem };
 
             mc.window_Game = B.Obj("Window_Game", ui);
             firstConnect.mc = mc;
             firstConnect.timeUpdate = 60f;
             firstConnect.countPlayers2 = B.Label("Game_CountPlayers", mc.window_Game.transform);
-            Button("Game_BtnLeaderBoard", mc.window_Game.transform, leaderBoardController, "OpenLeaderBoard");
+            B.Button("Game_BtnLeaderBoard", mc.window_Game.transform, leaderBoardController, "OpenLeaderBoard");
 
             BuildMessages(mc, messagesController, ui);
 
@@ -216,7 +216,7 @@ namespace Example
 
             mc.window_leaderBoard = B.Obj("Window_LeaderBoard", ui);
             leaderBoardController.mc = mc;
-            Button("LeaderBoard_BtnClose", mc.window_leaderBoard.transform, leaderBoardController, "CloseLeaderBoard");
+            B.Button("LeaderBoard_BtnClose", mc.window_leaderBoard.transform, leaderBoardController, "CloseLeaderBoard");
             for (int i = 0; i < 10; i++)
                 leaderBoardController.ppItems.Add(LeaderBoardRow(mc, i));
 
@@ -260,8 +260,8 @@ namespace Example
             barCollider.tag = "2D_UI";
             barCollider.transform.localPosition = new Vector3(0, -0.85f, 0);
             barCollider.AddComponent<BoxCollider>().size = new Vector3(1.2f, 0.3f, 0.01f);
-            paletteController.btnOpenSelect = Button("Palette_BtnOpenSelect", bar, paletteController, "OpenColorsSelect");
-            Button("ColorsSelect_BtnClose", mc.window_colorsSelect.transform, paletteController, "CloseColorsSelect");
+            paletteController.btnOpenSelect = B.Button("Palette_BtnOpenSelect", bar, paletteController, "OpenColorsSelect");
+            B.Button("ColorsSelect_BtnClose", mc.window_colorsSelect.transform, paletteController, "CloseColorsSelect");
 
             paletteController.paletteItems = new PaletteItem[6];
             for (int i = 0; i < paletteController.paletteItems.Length; i++)
@@ -287,7 +287,7 @@ namespace Example
                     lockItem.itemIndex = 30000 + i;
                     lockItem.price = 1000;
                     lockItem.categoryName = "PaletteSlots";
-                    lockItem.localLockUI = Button(n + "_LockUI", slot.transform, lockItem, "ShowLockDialog");
+                    lockItem.localLockUI = B.Button(n + "_LockUI", slot.transform, lockItem, "ShowLockDialog");
                     lockItem.priceLabel = B.Label(n + "_Price", B.Obj(n + "_PriceTag", lockItem.localLockUI.transform).transform, "1000");
                     slot.lockitem = lockItem;
                 }
@@ -295,7 +295,7 @@ namespace Example
             }
 
             // The picker's items, one a colour of the picture, made from its prefab as the editor tool would.
-            GameObject itemPrefab = Prefab("ColorSelectItem");
+            GameObject itemPrefab = B.Prefab("ColorSelectItem");
             ColorSelectItem prefabItem = itemPrefab.AddComponent<ColorSelectItem>();
             prefabItem.mc = mc;
             prefabItem.colorSpriteUI = B.Add<UI2DSprite>("Color", itemPrefab.transform);
@@ -340,22 +340,6 @@ namespace Example
             return item;
         }
 
-        static GameObject Root(string name)
-        {
-            GameObject go = B.Obj(name);
-            go.SetActive(false);
-            roots.Add(go);
-            return go;
-        }
-
-        /// <summary>A prefab made before its components, so they do not wake.</summary>
-        static GameObject Prefab(string name)
-        {
-            GameObject go = B.Obj(name);
-            Host.MakePrefab(go);
-            return go;
-        }
-
         static Camera Cam(GameObject go, float orthographicSize)
         {
             Camera cam = go.AddComponent<Camera>();
@@ -369,14 +353,6 @@ namespace Example
             AudioSource source = B.Add<AudioSource>(name, parent);
             source.clip = AudioClip.Create(name, 4410, 1, 44100, false);
             return source;
-        }
-
-        /// <summary>An NGUI button: its click calls the method on the target's object.</summary>
-        static GameObject Button(string name, Transform parent, Component target, string method)
-        {
-            GameObject go = B.Obj(name, parent);
-            go.AddComponent<ClickButton>().Set(target, method);
-            return go;
         }
 
         static GameObject Hint(string name, Transform parent, string text)

@@ -22,7 +22,7 @@ namespace Example
             Host.SetLayerName(SequinLayer, "Sequin");
 
             // Cameras: the game camera looks at the sheet; the UI camera sits apart from it.
-            GameObject cameraObject = Managed("MainCamera");
+            GameObject cameraObject = B.Asleep("MainCamera", toWake);
             cameraObject.tag = "MainCamera";
             cameraObject.transform.position = new Vector3(0, 0, -10);
             Camera mainCamera = cameraObject.AddComponent<Camera>();
@@ -63,7 +63,7 @@ namespace Example
             labelPrefab.AddComponent<PoolableObject>();
             Host.MakePrefab(labelPrefab);
 
-            GameObject pools = Managed("PoolSetup");
+            GameObject pools = B.Asleep("PoolSetup", toWake);
             PoolSetup poolSetup = pools.AddComponent<PoolSetup>();
             typeof(PoolSetup).GetField("pools", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(poolSetup, new[]
             {
@@ -159,9 +159,9 @@ namespace Example
             Texture2D mask = new Texture2D(BlockPixels, BlockPixels);
 
             // Managers.
-            PaletteController paletteController = Managed("PaletteController").AddComponent<PaletteController>();
+            PaletteController paletteController = B.Asleep("PaletteController", toWake).AddComponent<PaletteController>();
 
-            PictureImporter importer = Managed("PictureImporter").AddComponent<PictureImporter>();
+            PictureImporter importer = B.Asleep("PictureImporter", toWake).AddComponent<PictureImporter>();
             importer.SaveColors = false;
             importer.sequin = false;
             importer.CutCloseColors = true;
@@ -186,7 +186,7 @@ namespace Example
             importer.HintLength = 120;
             importer.HintColor = new Color(1f, 0.9f, 0.3f);
 
-            SequinGalleryController gallery = Managed("SequinGallery").AddComponent<SequinGalleryController>();
+            SequinGalleryController gallery = B.Asleep("SequinGallery", toWake).AddComponent<SequinGalleryController>();
             gallery.StartEmptyCellsCount = GalleryCells;
             gallery.GalleryGrid = galleryGrid;
             gallery.GalleryScrollView = galleryScrollView;
@@ -199,26 +199,26 @@ namespace Example
             gallery.GalleryLimit = GalleryCells;
             gallery.LockItemsIndexesStart = GalleryCells;
 
-            GameManager gameManager = Managed("GameManager").AddComponent<GameManager>();
+            GameManager gameManager = B.Asleep("GameManager", toWake).AddComponent<GameManager>();
             gameManager.Importer = importer;
             gameManager.SequinGallery = gallery;
             gameManager.SizeEdges = SizeEdges;
             gameManager.EdgesTitles = new[] { "Beginner", "Amateur", "Artist", "Master", "Legend" };
 
-            GameScript_Photo photo = Managed("Photo").AddComponent<GameScript_Photo>();
-            photo.captureSound = Clip("Capture");
+            GameScript_Photo photo = B.Asleep("Photo", toWake).AddComponent<GameScript_Photo>();
+            photo.captureSound = B.Clip("Capture");
             photo.toastPrefab = toastPrefab;
             photo.switchoffObjects = new[] { cameraButtons };
             photo.btnTakePicture = takePictureButton;
             photo.productName = "TortaVo";
 
-            TakePicture savePicture = Managed("SavePicture").AddComponent<TakePicture>();
+            TakePicture savePicture = B.Asleep("SavePicture", toWake).AddComponent<TakePicture>();
             savePicture.switchoffObjects = new[] { cameraButtons };
             savePicture.toastPrefab = toastPrefab;
             savePicture.toastContainer = toastContainer;
             savePicture.productName = "TortaVo";
 
-            SizeSelectController sizeSelect = Managed("SizeSelect").AddComponent<SizeSelectController>();
+            SizeSelectController sizeSelect = B.Asleep("SizeSelect", toWake).AddComponent<SizeSelectController>();
             sizeSelect.SettingsLocks = sizeLocks;
             sizeSelect.MainMenuLocks = rankStars;
             sizeSelect.EmptyStar = emptyStar;
@@ -227,7 +227,7 @@ namespace Example
             sizeSelect.InvisibleSlider = sizeSliderInput;
 
             // The hint's timed item: its state shows on the hint button; a running hint spends it.
-            GameObject hintTimerObject = Managed("HintTimer");
+            GameObject hintTimerObject = B.Asleep("HintTimer", toWake);
             TimeBasedItem hintItem = hintTimerObject.AddComponent<TimeBasedItem>();
             hintItem.itemName = "TortaVoHint";
             hintItem.period = 300;
@@ -239,15 +239,15 @@ namespace Example
             hintTimer.HintSprite = hintSprite;
             hintTimer.HintLifetime = 10;
 
-            GameObject soundObject = Managed("SoundController");
+            GameObject soundObject = B.Asleep("SoundController", toWake);
             SoundController sound = soundObject.AddComponent<SoundController>();
             sound.Source = soundObject.AddComponent<AudioSource>();
             sound.NamesArray = new[] { "Win", "WrongColor", "HintArrived", "Click" };
             sound.SoundsArray = new AudioClip[sound.NamesArray.Length];
             for (int i = 0; i < sound.NamesArray.Length; i++)
-                sound.SoundsArray[i] = Clip(sound.NamesArray[i]);
+                sound.SoundsArray[i] = B.Clip(sound.NamesArray[i]);
 
-            TortaVo.SceneManager windows = Managed("TortaVoSceneManager").AddComponent<TortaVo.SceneManager>();
+            TortaVo.SceneManager windows = B.Asleep("TortaVoSceneManager", toWake).AddComponent<TortaVo.SceneManager>();
             windows.MainMenu = galleryWindow;
             windows.GameWindow = gameWindow;
             windows.CameraWindow = cameraWindow;
@@ -285,15 +285,6 @@ namespace Example
         const float UIOffset = 10000f;
         static readonly int[] SizeEdges = { 1, 3, 6, 10, 15 };
 
-        /// <summary>A root object that wakes once the whole scene is wired.</summary>
-        static GameObject Managed(string name)
-        {
-            GameObject go = B.Obj(name);
-            go.SetActive(false);
-            toWake.Add(go);
-            return go;
-        }
-
         static PoolManager.PoolPart Pool(GameObject prefab, int count)
         {
             PoolManager.PoolPart part = new PoolManager.PoolPart();
@@ -319,11 +310,6 @@ namespace Example
             cell.realImageSprite = B.Add<UI2DSprite>(name + "Image", go.transform).gameObject;
             cell.realImageSprite.SetActive(false);
             return go;
-        }
-
-        static AudioClip Clip(string name)
-        {
-            return AudioClip.Create(name, 1f);
         }
 
         /// <summary>
