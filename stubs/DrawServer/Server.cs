@@ -24,11 +24,11 @@ namespace DrawServer
         const string TimeFormat = "MM/dd/yyyy HH:mm:ss";
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
-        // Settings: the app version both platforms expect ("1.0" matches the game's default), and
-        // the maintenance window ("yyyy-MM-dd HH:mm:ss", UTC; by default in the past).
-        public string Version = Environment.GetEnvironmentVariable("DRAWSERVER_VERSION") ?? "1.0";
-        public string UpdateStart = Environment.GetEnvironmentVariable("DRAWSERVER_UPDATE_START") ?? "2000-01-01 00:00:00";
-        public string UpdateEnd = Environment.GetEnvironmentVariable("DRAWSERVER_UPDATE_END") ?? "2000-01-01 00:00:00";
+        // Settings: the app version both platforms expect ("1.0" matches the game's default), and the
+        // maintenance window ("yyyy-MM-dd HH:mm:ss", UTC; by default in the past).
+        static readonly decimal Version = decimal.Parse(Environment.GetEnvironmentVariable("DRAWSERVER_VERSION") ?? "1.0", Inv);
+        static readonly string UpdateStart = Environment.GetEnvironmentVariable("DRAWSERVER_UPDATE_START") ?? "2000-01-01 00:00:00";
+        static readonly string UpdateEnd = Environment.GetEnvironmentVariable("DRAWSERVER_UPDATE_END") ?? "2000-01-01 00:00:00";
         public TextWriter Log;
 
         public int Port { get; private set; }
@@ -63,65 +63,43 @@ namespace DrawServer
             new Thread(AcceptLoop) { IsBackground = true }.Start();
         }
 
-        public void Stop()
-        {
-            listener.Stop();
-        }
-
         void AcceptLoop()
         {
-            try
+            while (true)
             {
-                while (true)
-                {
-                    TcpClient client = listener.AcceptTcpClient();
-                    Task.Run(() => Handle(client));
-                }
+                TcpClient client = listener.AcceptTcpClient();
+                Task.Run(() => Handle(client));
             }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
         }
 
         // Minimal HTTP/1.1: request line, headers, a Content-Length body; one reply, then close.
         void Handle(TcpClient client)
         {
-            try
+            using (client)
+            using (Stream stream = new BufferedStream(client.GetStream()))
             {
-                using (client)
-                using (Stream stream = new BufferedStream(client.GetStream()))
+                string[] lines = ReadHead(stream).Split("\r\n");
+                string[] requestLine = lines[0].Split(' ');
+                int length = 0;
+                foreach (string line in lines.Skip(1))
                 {
-                    string[] lines = ReadHead(stream).Split("\r\n");
-                    string[] requestLine = lines[0].Split(' ');
-                    int length = 0;
-                    foreach (string line in lines.Skip(1))
-                    {
-                        int colon = line.IndexOf(':');
-                        if (colon < 0) continue;
-                        string name = line.Substring(0, colon).Trim().ToLowerInvariant(), value = line.Substring(colon + 1).Trim();
-                        if (name == "content-length") length = int.Parse(value, Inv);
-                        if (name == "expect" && value.ToLowerInvariant() == "100-continue") Write(stream, "HTTP/1.1 100 Continue\r\n\r\n");
-                    }
-                    byte[] body = new byte[length];
-                    for (int read = 0, n; read < length; read += n)
-                        if ((n = stream.Read(body, read, length - read)) == 0) return;
-
-                    string target = requestLine.Length > 1 ? requestLine[1] : "/";
-                    string path = target.Contains("://") ? new Uri(target).AbsolutePath : target.Split('?')[0];
-                    string status = "200 OK", type = "text/plain", reply;
-                    lock (gate)
-                        reply = Route(path, ParseForm(Encoding.UTF8.GetString(body)), ref status, ref type);
-                    Log?.WriteLine(requestLine[0] + " " + target + " -> " + status + " " + (reply.Length > 120 ? reply.Substring(0, 120) + "..." : reply));
-
-                    byte[] bytes = Encoding.UTF8.GetBytes(reply);
-                    Write(stream, "HTTP/1.1 " + status + "\r\nContent-Type: " + type + "; charset=utf-8\r\nContent-Length: "
-                        + bytes.Length + "\r\nConnection: close\r\n\r\n");
-                    stream.Write(bytes, 0, bytes.Length);
-                    stream.Flush();
+                    int colon = line.IndexOf(':');
+                    if (colon >= 0 && line.Substring(0, colon).Trim().ToLowerInvariant() == "content-length") length = int.Parse(line.Substring(colon + 1), Inv);
                 }
-            }
-            catch (Exception e)
-            {
-                Log?.WriteLine("DrawServer: " + e.Message);
+                byte[] body = new byte[length];
+                stream.ReadExactly(body);
+
+                string target = requestLine[1];
+                string type = "text/plain", reply;
+                lock (gate)
+                    reply = Route(new Uri(target).AbsolutePath, ParseForm(Encoding.UTF8.GetString(body)), ref type);
+                Log?.WriteLine(requestLine[0] + " " + target + " -> " + (reply.Length > 120 ? reply.Substring(0, 120) + "..." : reply));
+
+                byte[] bytes = Encoding.UTF8.GetBytes(reply);
+                Write(stream, "HTTP/1.1 200 OK\r\nContent-Type: " + type + "; charset=utf-8\r\nContent-Length: "
+                    + bytes.Length + "\r\nConnection: close\r\n\r\n");
+                stream.Write(bytes, 0, bytes.Length);
+                stream.Flush();
             }
         }
 
@@ -150,13 +128,13 @@ namespace DrawServer
             Dictionary<string, string> form = new Dictionary<string, string>();
             foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
             {
-                int eq = pair.IndexOf('=');
-                form[WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq))] = eq < 0 ? "" : WebUtility.UrlDecode(pair.Substring(eq + 1));
+                string[] field = pair.Split('=', 2);
+                form[WebUtility.UrlDecode(field[0])] = WebUtility.UrlDecode(field[1]);
             }
             return form;
         }
 
-        string Route(string path, Dictionary<string, string> form, ref string status, ref string type)
+        string Route(string path, Dictionary<string, string> form, ref string type)
         {
             switch (path)
             {
@@ -165,19 +143,13 @@ namespace DrawServer
                 case "/DrawServer/SetPixel.php": return SetPixel(form);
                 case "/MegaDrawServer/GetPlayers.php": type = "application/json"; return GetPlayers(form);
                 case "/DrawServer/GetLeaderBoard.php": type = "application/json"; return GetLeaderBoard();
-                default: status = "404 Not Found"; return "not found";
+                default: throw new ArgumentException("no route " + path);
             }
-        }
-
-        static string Field(Dictionary<string, string> form, string name)
-        {
-            string value;
-            return form.TryGetValue(name, out value) ? value : "";
         }
 
         static bool Int(Dictionary<string, string> form, string name, out int value)
         {
-            return int.TryParse(Field(form, name), NumberStyles.Integer, Inv, out value);
+            return int.TryParse(form[name], NumberStyles.Integer, Inv, out value);
         }
 
         Image ImageAt(int index)
@@ -199,13 +171,12 @@ namespace DrawServer
                 p.NN = "Player" + p.ID;
                 players[p.ID] = p;
             }
-            decimal version = decimal.Parse(Version, Inv);
             return JsonSerializer.Serialize(new
             {
                 errorCode = 0,
                 playerID = p.ID,
-                androidVer = version,
-                iosVer = version,
+                androidVer = Version,
+                iosVer = Version,
                 // Image 0 only: all players, and the painted share of its 1024*4096 pixels.
                 imagesInfo = new[] { new { countPlayers = players.Count, imageProgress = Math.Round((decimal)ImageAt(0).count / (Tiles * TilePixels), 6) } },
                 serverUpdateStart = UpdateStart,
@@ -225,31 +196,22 @@ namespace DrawServer
             int index;
             Int(form, "_imageIndex", out index);
             Image image = ImageAt(index);
-            string sprites = Field(form, "sprites");
-            string[] times = Field(form, "times").Split('|');
+            string sprites = form["sprites"];
+            string[] times = form["times"].Split('|');
             StringBuilder sb = new StringBuilder(DateTime.UtcNow.ToString(TimeFormat, Inv)).Append('|');
             for (int i = 0; i + 4 <= sprites.Length; i += 4)
             {
-                int tile;
-                if (!int.TryParse(sprites.Substring(i, 4), NumberStyles.None, Inv, out tile) || tile >= Tiles) continue;
+                int tile = int.Parse(sprites.Substring(i, 4), Inv);
                 DateTime since;
                 // Whole seconds, as the client's time: a tile changed in that same second is sent again.
                 DateTime changed = image.changed[tile].AddTicks(-(image.changed[tile].Ticks % TimeSpan.TicksPerSecond));
-                if (i / 4 < times.Length && ParseTime(times[i / 4], out since) && changed < since) continue;
+                if (i / 4 < times.Length && DateTime.TryParseExact(times[i / 4], TimeFormat, Inv, DateTimeStyles.None, out since) && changed < since) continue;
                 sb.Append(tile.ToString("D4", Inv));
                 bool[] f = image.painted[tile];
                 for (int k = 0; k < TilePixels; k += 4)
                     sb.Append("0123456789abcdef"[(f[k] ? 8 : 0) | (f[k + 1] ? 4 : 0) | (f[k + 2] ? 2 : 0) | (f[k + 3] ? 1 : 0)]);
             }
             return sb.ToString();
-        }
-
-        // The reply's own form first, then any invariant/current-culture date text.
-        static bool ParseTime(string text, out DateTime time)
-        {
-            return DateTime.TryParseExact(text, TimeFormat, Inv, DateTimeStyles.None, out time)
-                || DateTime.TryParse(text, Inv, DateTimeStyles.None, out time)
-                || DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out time);
         }
 
         // SetPixel.php (_playerID, _pass, _imageIndex, _spriteIndex, _x, _y; x from the left, y
@@ -259,7 +221,7 @@ namespace DrawServer
         {
             int id, index, sprite, x, y;
             Player p;
-            if (!Int(form, "_playerID", out id) || !players.TryGetValue(id, out p) || p.Pass != Field(form, "_pass")
+            if (!Int(form, "_playerID", out id) || !players.TryGetValue(id, out p) || p.Pass != form["_pass"]
                 || !Int(form, "_imageIndex", out index) || !Int(form, "_spriteIndex", out sprite) || !Int(form, "_x", out x) || !Int(form, "_y", out y)
                 || index < 0 || sprite < 0 || sprite >= Tiles || x < 0 || x >= TileSize || y < 0 || y >= TileSize)
                 return "error";
@@ -281,10 +243,9 @@ namespace DrawServer
         {
             int index;
             Int(form, "_imageIndex", out index);
-            string sprites = Field(form, "sprites");
+            string sprites = form["sprites"];
             HashSet<int> asked = new HashSet<int>();
-            for (int i = 0, tile; i + 4 <= sprites.Length; i += 4)
-                if (int.TryParse(sprites.Substring(i, 4), NumberStyles.None, Inv, out tile)) asked.Add(tile);
+            for (int i = 0; i + 4 <= sprites.Length; i += 4) asked.Add(int.Parse(sprites.Substring(i, 4), Inv));
             var pp_datas = players.Values.Where(p => p.Image == index && asked.Contains(p.Sprite))
                 .GroupBy(p => p.Sprite).OrderBy(g => g.Key)
                 .Select(g => new { SI = g.Key, pp_infos = g.OrderBy(p => p.ID).Select(p => new { PI = (TileSize - 1 - p.Y) * TileSize + p.X, p.NN, p.C, p.S }).ToArray() })

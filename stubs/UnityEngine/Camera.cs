@@ -32,7 +32,7 @@ namespace UnityEngine
                 center.x + (position.x / Screen.width * 2f - 1f) * halfWidth,
                 center.y + (position.y / Screen.height * 2f - 1f) * halfHeight,
                 center.z);
-            return new Ray(origin, new Vector3(0f, 0f, 1f));
+            return new Ray(origin);
         }
     }
 }

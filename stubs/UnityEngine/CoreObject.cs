@@ -31,7 +31,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && !Alive(this); }
         public override int GetHashCode() { return base.GetHashCode(); }
-        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         /// <summary>Takes effect at the end of the frame (after t seconds of game time).</summary>
         public static void Destroy(Object obj, float t = 0f) { Host.ScheduleDestroy(obj, t); }
@@ -40,12 +39,8 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, null); }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T clone = (T)Cloner.Instantiate(original, null, position);
-            ((clone as Component)?.gameObject ?? clone as GameObject).transform.rotation = rotation;
-            return clone;
-        }
+        /// <summary>Nothing rotates, so the rotation is not kept.</summary>
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, null, position); }
     }
 
     public class Component : Object
@@ -54,11 +49,12 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
+        public string tag { get { return owner.tag; } }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName, object value = null) { owner.SendMessage(methodName, value); }
+        /// <summary>Calls the parameterless method (any visibility) on every component of the object.</summary>
+        public void SendMessage(string methodName) { Host.Send(owner, methodName); }
     }
 
     public class Behaviour : Component
@@ -114,7 +110,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        public Component AddComponent(Type type)
+        Component AddComponent(Type type)
         {
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(required.type) == null) AddComponent(required.type);
@@ -179,8 +175,5 @@ namespace UnityEngine
             }
             return default(T);
         }
-
-        /// <summary>Calls the method (any visibility, 0 or 1 parameter) on every component.</summary>
-        public void SendMessage(string methodName, object value = null) { Host.Send(this, methodName, value); }
     }
 }

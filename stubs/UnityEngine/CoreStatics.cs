@@ -16,9 +16,8 @@ namespace UnityEngine
     /// <summary>Set by Host.SetScreen.</summary>
     public static class Screen
     {
-        internal const int defaultWidth = 720, defaultHeight = 1280;
-        public static int width { get; internal set; } = defaultWidth;
-        public static int height { get; internal set; } = defaultHeight;
+        public static int width { get; internal set; } = 720;
+        public static int height { get; internal set; } = 1280;
     }
 
     /// <summary>Prints to standard output.</summary>
@@ -34,7 +33,7 @@ namespace UnityEngine
     {
         public static Object Load(string path) { return Host.Load(path); }
 
-        /// <summary>Everything registered under path + "/", or at path itself.</summary>
+        /// <summary>Everything registered under path + "/".</summary>
         public static Object[] LoadAll(string path) { return Host.LoadAll(path); }
     }
 }

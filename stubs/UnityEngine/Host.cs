@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (the host side: frame loop, lifecycle, scenes, resources, input) — not the engine; see README.md.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -21,9 +20,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly List<KeyValuePair<string, Object>> resources = new List<KeyValuePair<string, Object>>();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
-        static bool inFrame;
-        static string pendingScene;
-        static LoadSceneMode pendingMode;
 
         /// <summary>What the device camera shows; Texture2D.ReadPixels reads it.</summary>
         public static Texture2D ScreenImage;
@@ -31,10 +27,9 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by scripts: printed and kept here, the frame goes on (as in the engine).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
-        /// <summary>One frame: Start, Update, coroutines, LateUpdate, end of frame, pending Destroy, pending scene load.</summary>
+        /// <summary>One frame: Start, Update, coroutines, LateUpdate, end of frame, pending Destroy.</summary>
         public static void Frame(float deltaTime)
         {
-            inFrame = true;
             Time.frameCount++;
             Time.deltaTime = Time.unscaledDeltaTime = deltaTime;
             Time.time += deltaTime;
@@ -50,16 +45,9 @@ namespace UnityEngine
             pendingDestroys.RemoveAll(p => p.Value <= Time.time);
             foreach (KeyValuePair<Object, float> p in due) DestroyNow(p.Key);
             Compact();
-            inFrame = false;
-            if (pendingScene != null)
-            {
-                string scene = pendingScene;
-                pendingScene = null;
-                LoadScene(scene, pendingMode);
-            }
         }
 
-        /// <summary>Destroys every object at once and resets time, input and screen (for tests).</summary>
+        /// <summary>Destroys every object at once and resets time and input (for tests).</summary>
         public static void Reset()
         {
             foreach (GameObject go in objects.ToArray())
@@ -68,33 +56,16 @@ namespace UnityEngine
             behaviours.Clear();
             coroutines.Clear();
             pendingDestroys.Clear();
-            pendingScene = null;
-            inFrame = false;
             Time.frameCount = 0;
             Time.deltaTime = Time.unscaledDeltaTime = Time.time = Time.unscaledTime = 0f;
             Input.Reset();
-            Screen.width = Screen.defaultWidth;
-            Screen.height = Screen.defaultHeight;
             Exceptions.Clear();
-        }
-
-        /// <summary>Forgets the registered scenes, resources and layer names.</summary>
-        public static void ClearRegistrations()
-        {
-            scenes.Clear();
-            resources.Clear();
-            LayerMask.ResetNames();
         }
 
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
-        /// <summary>A GameObject registered here is made a prefab (if it is not one yet).</summary>
-        public static void RegisterResource(string path, Object obj)
-        {
-            if (obj is GameObject go) MakePrefab(go);
-            resources.RemoveAll(p => p.Key == path);
-            resources.Add(new KeyValuePair<string, Object>(path, obj));
-        }
+        /// <summary>A GameObject registered here is to be a prefab already (MakePrefab).</summary>
+        public static void RegisterResource(string path, Object obj) { resources.Add(new KeyValuePair<string, Object>(path, obj)); }
 
         /// <summary>The first live scene object with that name (active or not), or null.</summary>
         public static GameObject Find(string name)
@@ -124,13 +95,11 @@ namespace UnityEngine
         public static void SetLayerName(int layer, string name) { LayerMask.names[layer] = name; }
 
         /// <summary>
-        /// Makes go a prefab: detached, deactivated (its activeSelf is kept for its clones), outside the
+        /// Makes go (a root) a prefab: deactivated (its activeSelf is kept for its clones), outside the
         /// scene. Done before adding components, it keeps them from waking.
         /// </summary>
         public static GameObject MakePrefab(GameObject go)
         {
-            if (go.isPrefab) return go;
-            go.transform.Link(null);
             go.prefabActive = go.activeSelfValue;
             go.isPrefab = true;
             go.activeSelfValue = false;
@@ -145,23 +114,11 @@ namespace UnityEngine
 
         internal static Object[] LoadAll(string path)
         {
-            return resources.Where(p => p.Key == path || p.Key.StartsWith(path + "/")).Select(p => p.Value).ToArray();
+            return resources.Where(p => p.Key.StartsWith(path + "/")).Select(p => p.Value).ToArray();
         }
 
-        /// <summary>At the end of the frame when called in one, else at once.</summary>
         internal static void LoadScene(string name, LoadSceneMode mode)
         {
-            if (!scenes.ContainsKey(name))
-            {
-                Debug.LogError("Scene '" + name + "' couldn't be loaded: it is not registered.");
-                return;
-            }
-            if (inFrame)
-            {
-                pendingScene = name;
-                pendingMode = mode;
-                return;
-            }
             if (mode == LoadSceneMode.Single)
             {
                 foreach (GameObject go in All)
@@ -241,11 +198,7 @@ namespace UnityEngine
         static void DestroyNow(Object obj)
         {
             if (!Object.Alive(obj)) return;
-            if (obj is Transform)
-            {
-                Debug.LogError("Can't destroy Transform component of '" + obj.name + "'.");
-            }
-            else if (obj is GameObject go)
+            if (obj is GameObject go)
             {
                 List<GameObject> tree = new List<GameObject>();
                 Collect(go, tree);
@@ -257,12 +210,6 @@ namespace UnityEngine
                     g.destroyed = true;
                 }
                 go.transform.Link(null);
-            }
-            else if (obj is Component component)
-            {
-                BeforeDestroy(component);
-                component.destroyed = true;
-                component.owner.components.Remove(component);
             }
             else obj.destroyed = true;
         }
@@ -281,7 +228,6 @@ namespace UnityEngine
                 b.onEnableCalled = false;
                 Call(b, "OnDisable");
             }
-            if (b.awoken) Call(b, "OnDestroy");
             b.StopCoroutines();
         }
 
@@ -304,14 +250,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls a message (Awake, Update, ...) with no parameter, any visibility; IEnumerator Start runs as a coroutine.</summary>
+        /// <summary>Calls a message (Awake, Update, ...) with no parameter, any visibility.</summary>
         static void Call(MonoBehaviour b, string message)
         {
             MethodInfo method = FindMessage(b.GetType(), message);
-            if (method == null) return;
-            object result = null;
-            Guard(() => result = method.Invoke(b, null));
-            if (result is IEnumerator routine) b.StartCoroutine(routine);
+            if (method != null) Guard(() => method.Invoke(b, null));
         }
 
         static MethodInfo FindMessage(Type type, string name)
@@ -323,31 +266,14 @@ namespace UnityEngine
             return found;
         }
 
-        internal static void Send(GameObject go, string methodName, object value)
+        /// <summary>Calls the parameterless method of that name (any visibility) on every component.</summary>
+        internal static void Send(GameObject go, string methodName)
         {
-            bool received = false;
             foreach (Component c in go.components.ToArray())
             {
-                MethodInfo method = FindReceiver(c.GetType(), methodName, value);
-                if (method == null) continue;
-                received = true;
-                object[] args = method.GetParameters().Length == 0 ? null : new[] { value };
-                Guard(() => method.Invoke(c, args));
+                MethodInfo method = FindMessage(c.GetType(), methodName);
+                if (method != null) Guard(() => method.Invoke(c, null));
             }
-            if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        /// <summary>With a value: a one-parameter method taking it, else a parameterless one; without: the other way round.</summary>
-        static MethodInfo FindReceiver(Type type, string name, object value)
-        {
-            List<MethodInfo> methods = new List<MethodInfo>();
-            for (Type t = type; t != null; t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == name) methods.Add(m);
-            MethodInfo none = methods.FirstOrDefault(m => m.GetParameters().Length == 0);
-            MethodInfo one = methods.FirstOrDefault(m => m.GetParameters().Length == 1
-                && (value == null ? !m.GetParameters()[0].ParameterType.IsValueType : m.GetParameters()[0].ParameterType.IsInstanceOfType(value)));
-            return value == null ? none ?? one : one ?? none;
         }
     }
 }

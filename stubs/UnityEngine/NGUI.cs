@@ -1,21 +1,10 @@
 // Stand-in for NGUI (the UI toolkit) — not the real thing; see README.md.
 using UnityEngine;
 
-/// <summary>Base of panels and widgets: SetAnchor records what it is anchored to.</summary>
+/// <summary>Base of panels and widgets. Nothing is laid out, so an anchor keeps nothing.</summary>
 public class UIRect : MonoBehaviour
 {
-    public GameObject anchorTarget;
-    public int anchorLeft, anchorBottom, anchorRight, anchorTop;
-
-    /// <summary>Anchors the edges to the target's, with these pixel offsets (zero: the same rectangle).</summary>
-    public void SetAnchor(GameObject go, int left, int bottom, int right, int top)
-    {
-        anchorTarget = go;
-        anchorLeft = left;
-        anchorBottom = bottom;
-        anchorRight = right;
-        anchorTop = top;
-    }
+    public void SetAnchor(GameObject go, int left, int bottom, int right, int top) { }
 }
 
 public class UIPanel : UIRect { }
@@ -58,47 +47,15 @@ public class UISlider : MonoBehaviour
     public float value;
 }
 
-/// <summary>Moves a factor from 0 to 1 over duration (real time) once played, then stops (disables itself).</summary>
+/// <summary>Nothing is drawn, so a tween is only enabled when played.</summary>
 public class UITweener : MonoBehaviour
 {
-    public float duration = 1f;
-    public float tweenFactor;
-    bool playing;
+    public void ResetToBeginning() { }
 
-    public void ResetToBeginning()
-    {
-        tweenFactor = 0f;
-        Sample(0f);
-    }
-
-    public void PlayForward()
-    {
-        playing = true;
-        enabled = true;
-    }
-
-    protected void Update()
-    {
-        if (!playing) return;
-        tweenFactor = duration > 0f ? Mathf.Min(1f, tweenFactor + RealTime.deltaTime / duration) : 1f;
-        Sample(tweenFactor);
-        if (tweenFactor >= 1f)
-        {
-            playing = false;
-            enabled = false;
-        }
-    }
-
-    protected virtual void Sample(float factor) { }
+    public void PlayForward() { enabled = true; }
 }
 
-public class TweenScale : UITweener
-{
-    public Vector3 from = new Vector3(1f, 1f, 1f);
-    public Vector3 to = new Vector3(1f, 1f, 1f);
-
-    protected override void Sample(float factor) { transform.localScale = Vector3.Lerp(from, to, factor); }
-}
+public class TweenScale : UITweener { }
 
 /// <summary>
 /// The drag itself is the UI's: the host calls OnDragEnd when a drag ends over UICamera.hoveredObject.

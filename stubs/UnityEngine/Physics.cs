@@ -3,15 +3,12 @@ using System;
 
 namespace UnityEngine
 {
+    /// <summary>From a camera point, along +z (nothing rotates).</summary>
     public struct Ray
     {
-        internal readonly Vector3 origin, direction;
+        internal readonly Vector3 origin;
 
-        internal Ray(Vector3 origin, Vector3 direction)
-        {
-            this.origin = origin;
-            this.direction = direction * (1f / direction.magnitude);
-        }
+        internal Ray(Vector3 origin) { this.origin = origin; }
     }
 
     public struct RaycastHit
@@ -20,15 +17,15 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
     }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool enabled { get; set; } = true;
 
         /// <summary>Distance along the ray where it enters the collider, or -1.</summary>
-        internal virtual float Intersect(Ray ray) { return -1f; }
+        internal abstract float Intersect(Ray ray);
     }
 
-    /// <summary>An axis-aligned box: center and size scaled by the transform, around its position.</summary>
+    /// <summary>An axis-aligned box of size around position + center.</summary>
     public class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
@@ -36,34 +33,19 @@ namespace UnityEngine
 
         internal override float Intersect(Ray ray)
         {
-            Vector3 c = transform.TransformPoint(center), s = Vector3.Scale(transform.lossyScale, size);
-            float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
-            float[] mid = { c.x, c.y, c.z }, half = { Math.Abs(s.x) / 2f, Math.Abs(s.y) / 2f, Math.Abs(s.z) / 2f };
-            float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                float min = mid[i] - half[i], max = mid[i] + half[i];
-                if (d[i] == 0f)
-                {
-                    if (o[i] < min || o[i] > max) return -1f;
-                    continue;
-                }
-                float t1 = (min - o[i]) / d[i], t2 = (max - o[i]) / d[i];
-                enter = Math.Max(enter, Math.Min(t1, t2));
-                exit = Math.Min(exit, Math.Max(t1, t2));
-            }
+            Vector3 c = transform.position + center, o = ray.origin;
+            if (Math.Abs(o.x - c.x) > Math.Abs(size.x) / 2f || Math.Abs(o.y - c.y) > Math.Abs(size.y) / 2f) return -1f;
             // A ray that starts inside the box does not hit it, as in the engine.
-            return enter <= exit && enter >= 0f ? enter : -1f;
+            float enter = c.z - Math.Abs(size.z) / 2f - o.z;
+            return enter >= 0f ? enter : -1f;
         }
     }
 
     public static class Physics
     {
-        const int IgnoreRaycastLayer = 2;
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
-            return Raycast(ray, out hitInfo, maxDistance, ~(1 << IgnoreRaycastLayer));
+            return Raycast(ray, out hitInfo, maxDistance, -1);
         }
 
         /// <summary>The nearest enabled collider on an active scene object whose layer is in the mask.</summary>
@@ -80,7 +62,7 @@ namespace UnityEngine
                     float t = collider.Intersect(ray);
                     if (t < 0f || t > maxDistance || t >= best) continue;
                     best = t;
-                    hitInfo = new RaycastHit { collider = collider, point = ray.origin + ray.direction * t };
+                    hitInfo = new RaycastHit { collider = collider, point = ray.origin + new Vector3(0f, 0f, t) };
                 }
             }
             return hitInfo.collider != null;
@@ -91,19 +73,7 @@ namespace UnityEngine
     {
         internal static readonly string[] names = new string[32];
 
-        static LayerMask() { ResetNames(); }
-
-        internal static void ResetNames()
-        {
-            Array.Clear(names);
-            names[0] = "Default";
-            names[1] = "TransparentFX";
-            names[2] = "Ignore Raycast";
-            names[4] = "Water";
-            names[5] = "UI";
-        }
-
-        /// <summary>The bits of the named layers (Host.SetLayerName adds names); unknown names add nothing.</summary>
+        /// <summary>The bits of the named layers (Host.SetLayerName names them); unknown names add nothing.</summary>
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

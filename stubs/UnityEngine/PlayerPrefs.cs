@@ -11,12 +11,11 @@ namespace UnityEngine
 {
     /// <summary>
     /// Values kept in FilePath (a JSON object under Application.persistentDataPath), written on every
-    /// change. The file is read on first use and again whenever persistentDataPath has changed.
+    /// change. The file is read on first use (and after Reload).
     /// </summary>
     public static class PlayerPrefs
     {
         static Dictionary<string, object> values;
-        static string loadedFrom;
         static readonly JsonSerializerOptions readable = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         /// <summary>Host entry: the file the values live in.</summary>
@@ -29,17 +28,16 @@ namespace UnityEngine
         {
             get
             {
-                if (values == null || loadedFrom != FilePath) Load();
+                if (values == null) Load();
                 return values;
             }
         }
 
         static void Load()
         {
-            loadedFrom = FilePath;
             values = new Dictionary<string, object>();
-            if (!File.Exists(loadedFrom)) return;
-            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(loadedFrom)))
+            if (!File.Exists(FilePath)) return;
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(FilePath)))
                 foreach (JsonProperty p in doc.RootElement.EnumerateObject())
                 {
                     if (p.Value.ValueKind == JsonValueKind.String) values[p.Name] = p.Value.GetString();
@@ -48,7 +46,7 @@ namespace UnityEngine
                 }
         }
 
-        public static void Save()
+        static void Save()
         {
             StringBuilder sb = new StringBuilder("{");
             foreach (KeyValuePair<string, object> kv in Values)

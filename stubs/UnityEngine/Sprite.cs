@@ -5,21 +5,20 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
+        internal Rect rect { get; private set; }
+        internal float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = "" };
+            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = "" };
         }
     }
 
     public class SpriteRenderer : Component
     {
-        [SerializeField] Sprite spriteValue;
-        [SerializeField] bool sizeSet;
-        [SerializeField] Vector2 sizeValue;
+        Sprite spriteValue;
+        bool sizeSet;
+        Vector2 sizeValue;
 
         /// <summary>Setting a sprite drops a size set before.</summary>
         public Sprite sprite

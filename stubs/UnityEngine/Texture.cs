@@ -4,9 +4,9 @@ using BigGustave;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Point, Bilinear }
 
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24, RGBA32 }
 
     public class Texture : Object
     {
@@ -18,7 +18,7 @@ namespace UnityEngine
     /// <summary>Keeps real pixels: row 0 is the bottom row. Apply does nothing (there is no GPU).</summary>
     public class Texture2D : Texture
     {
-        Color[] pixels;
+        internal Color[] pixels;
 
         public TextureFormat format { get; private set; }
 
@@ -48,8 +48,6 @@ namespace UnityEngine
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
-            if (x < 0 || y < 0 || x + blockWidth > width || y + blockHeight > height)
-                throw new ArgumentException("Texture2D.GetPixels: block outside the texture");
             Color[] block = new Color[blockWidth * blockHeight];
             for (int j = 0; j < blockHeight; j++)
                 Array.Copy(pixels, (y + j) * width + x, block, j * blockWidth, blockWidth);
@@ -79,8 +77,6 @@ namespace UnityEngine
 
         public void SetPixels(Color[] colors, int miplevel)
         {
-            if (colors.Length != pixels.Length)
-                throw new ArgumentException("Texture2D.SetPixels: " + colors.Length + " colours for " + pixels.Length + " pixels");
             for (int i = 0; i < colors.Length; i++) pixels[i] = Stored(colors[i]);
         }
 
@@ -98,15 +94,11 @@ namespace UnityEngine
         {
             Texture2D screen = Host.ScreenImage;
             if (screen == null) return;
-            int screenW = Screen.width > 0 ? Screen.width : screen.width;
-            int screenH = Screen.height > 0 ? Screen.height : screen.height;
-            int x0 = (int)source.x, y0 = (int)source.y;
             for (int j = 0; j < (int)source.height; j++)
                 for (int i = 0; i < (int)source.width; i++)
                 {
-                    int sx = x0 + i, sy = y0 + j;
-                    if (sx < 0 || sy < 0 || sx >= screenW || sy >= screenH) continue;
-                    SetPixel(destX + i, destY + j, screen.GetPixel(sx * screen.width / screenW, sy * screen.height / screenH));
+                    int sx = (int)source.x + i, sy = (int)source.y + j;
+                    SetPixel(destX + i, destY + j, screen.GetPixel(sx * screen.width / Screen.width, sy * screen.height / Screen.height));
                 }
         }
 
@@ -127,12 +119,10 @@ namespace UnityEngine
 
         static byte Byte(float f) { return (byte)Math.Round(Math.Clamp(f, 0f, 1f) * 255f); }
 
-        /// <summary>Replaces the texture with the PNG's size and pixels; false (texture unchanged) if it is no PNG.</summary>
+        /// <summary>Replaces the texture with the PNG's size and pixels.</summary>
         public bool LoadImage(byte[] data)
         {
-            Png png;
-            try { png = Png.Open(data); }
-            catch (Exception) { return false; }
+            Png png = Png.Open(data);
             format = TextureFormat.RGBA32;
             Resize(png.Width, png.Height);
             for (int y = 0; y < height; y++)
@@ -143,34 +133,21 @@ namespace UnityEngine
                 }
             return true;
         }
-
-        internal void CopyFrom(Texture2D source)
-        {
-            for (int y = 0; y < Math.Min(height, source.height); y++)
-                for (int x = 0; x < Math.Min(width, source.width); x++)
-                    pixels[y * width + x] = Stored(source.pixels[y * source.width + x]);
-        }
     }
 
     /// <summary>A plain holder: nothing renders into it.</summary>
     public class RenderTexture : Texture
     {
-        public int depth;
-
         public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
     }
 
     public static class Graphics
     {
-        /// <summary>Copies the pixels of one Texture2D into another of the same size.</summary>
-        public static void CopyTexture(Texture src, Texture dst)
-        {
-            if (src is Texture2D s && dst is Texture2D d) d.CopyFrom(s);
-        }
+        /// <summary>Copies the pixels of one Texture2D into another of the same size and format.</summary>
+        public static void CopyTexture(Texture src, Texture dst) { ((Texture2D)src).pixels.CopyTo(((Texture2D)dst).pixels, 0); }
     }
 }

@@ -25,44 +25,26 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A real HTTP request, started at once and awaited by yielding it: GET, or a form-encoded POST
-    /// when postData is given. The proxy is the http_proxy setting read when the request starts.
+    /// A real HTTP request, started at once and awaited by yielding it: a form-encoded POST. The
+    /// proxy is the http_proxy setting read when the request starts.
     /// </summary>
     public class WWW : CustomYieldInstruction
     {
         static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
 
         volatile bool done;
+        byte[] bytes;
 
-        public string url { get; private set; }
         /// <summary>Null on success; the failure or the "404 Not Found" status otherwise.</summary>
         public string error { get; private set; }
-        public byte[] bytes { get; private set; }
         public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
-        public bool isDone { get { return done; } }
         public override bool keepWaiting { get { return !done; } }
-
-        public WWW(string url) : this(url, null, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
-            HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
-            if (postData != null)
-            {
-                request.Content = new ByteArrayContent(postData);
-                request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-            }
-            if (headers != null)
-                foreach (KeyValuePair<string, string> h in headers)
-                {
-                    if (request.Content != null && h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
-                    {
-                        request.Content.Headers.Remove("Content-Type");
-                        request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                    }
-                    else request.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                }
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new ByteArrayContent(postData) };
+            request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+            foreach (KeyValuePair<string, string> h in headers) request.Headers.TryAddWithoutValidation(h.Key, h.Value);
             HttpClient client = Client();
             Task.Run(async () =>
             {
@@ -88,7 +70,7 @@ namespace UnityEngine
 
         static HttpClient Client()
         {
-            string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY") ?? "";
+            string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? "";
             lock (clients)
             {
                 HttpClient client;
