@@ -42,18 +42,43 @@ namespace Example
             return Host.MakePrefab(new GameObject(name));
         }
 
-        /// <summary>An NGUI button: a click calls the method by name on the target's object.</summary>
-        public static GameObject Button(string name, Transform parent, Component target, string method)
+        /// <summary>An NGUI button: a click calls the method on the target, with the scene's fixed argument if given.</summary>
+        public static GameObject Button(string name, Transform parent, Component target, string method, object argument = null)
         {
             GameObject go = Obj(name, parent);
-            go.AddComponent<ClickButton>().Set(target, method);
+            go.AddComponent<ClickButton>().Set(target, method, argument);
             return go;
+        }
+
+        /// <summary>An orthographic camera on the object.</summary>
+        public static Camera Cam(GameObject go, float orthographicSize)
+        {
+            Camera cam = go.AddComponent<Camera>();
+            cam.orthographic = true;
+            cam.orthographicSize = orthographicSize;
+            return cam;
         }
 
         /// <summary>A placeholder sound clip of one second (the sounds are not part of the scripts).</summary>
         public static AudioClip Clip(string name)
         {
-            return AudioClip.Create(name, 1f);
+            return AudioClip.Create(name, 44100, 1, 44100, false);
+        }
+
+        /// <summary>The placeholder clip registered under Resources "Sounds/NAME".</summary>
+        public static AudioClip Sound(string name)
+        {
+            return (AudioClip)Resources.Load("Sounds/" + name);
+        }
+
+        /// <summary>A hidden child (dialog, overlay, tutorial step), optionally with a text.</summary>
+        public static GameObject Hidden(string name, Transform parent, string text = null)
+        {
+            GameObject go = Obj(name, parent);
+            if (text != null)
+                Label(name + "Text", go.transform, text);
+            go.SetActive(false);
+            return go;
         }
 
         /// <summary>A blank placeholder sprite (the art is not part of the scripts).</summary>

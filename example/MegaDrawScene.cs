@@ -25,7 +25,12 @@ namespace Example
                 Debug.LogError("The MegaDraw scene needs its picture: a 2048x2048 PNG on the command line.");
                 return;
             }
-            SharedScene.Build();
+            // The palette slots' lock keys (lockitem_30004, lockitem_30005) count for "Buy colors".
+            SharedScene.Build(null, new ChangeableAchieveSettings
+            {
+                _typeAchieve = AchieveManager.TypeAchive.BuyColor,
+                playerPrefsKeys = new[] { "lockitem_30004", "lockitem_30005" }
+            });
             roots.Clear();
 
             MainController mc = B.Asleep("MainController", roots).AddComponent<MainController>();
@@ -69,15 +74,15 @@ namespace Example
             GameObject camObject = B.Asleep("Main Camera", roots);
             camObject.tag = "MainCamera";
             camObject.transform.position = new Vector3(0, 0, -10);
-            mc.cam_sprites = Cam(camObject, 18.2f);
-            mc.cam_pixelsGrid = Cam(B.Obj("Camera_PixelsGrid", camObject.transform), 18.2f);
-            mc.cam_pixelPlayers = Cam(B.Obj("Camera_PixelPlayers", camObject.transform), 18.2f);
-            mc.cam_numbers = Cam(B.Obj("Camera_Numbers", camObject.transform), 18.2f);
+            mc.cam_sprites = B.Cam(camObject, 18.2f);
+            mc.cam_pixelsGrid = B.Cam(B.Obj("Camera_PixelsGrid", camObject.transform), 18.2f);
+            mc.cam_pixelPlayers = B.Cam(B.Obj("Camera_PixelPlayers", camObject.transform), 18.2f);
+            mc.cam_numbers = B.Cam(B.Obj("Camera_Numbers", camObject.transform), 18.2f);
             foreach (Camera c in new[] { mc.cam_pixelsGrid, mc.cam_pixelPlayers, mc.cam_numbers }) c.transform.localPosition = Vector3.zero;
 
             GameObject previewObject = B.Asleep("PreviewCamera", roots);
             previewObject.transform.position = new Vector3(0, 0, -10);
-            Camera previewCam = Cam(previewObject, Edge);
+            Camera previewCam = B.Cam(previewObject, Edge);
             previewCam.enabled = false;
 
             cameraMoveController.mc = mc;
@@ -181,7 +186,7 @@ namespace Example
             Transform ui = B.Asleep("UI Root", roots).transform;
             GameObject uiCamObject = B.Obj("UI Camera", ui);
             uiCamObject.transform.localPosition = new Vector3(0, 0, -10);
-            UICamera.currentCamera = Cam(uiCamObject, 1f);
+            UICamera.currentCamera = B.Cam(uiCamObject, 1f);
             uiCamObject.AddComponent<UICamera>();
 
             mc.window_Connect = B.Obj("Window_Connect", ui);
@@ -202,6 +207,7 @@ namespace Example
             firstConnect.timeUpdate = 60f;
             firstConnect.countPlayers2 = B.Label("Game_CountPlayers", mc.window_Game.transform);
             B.Button("Game_BtnLeaderBoard", mc.window_Game.transform, leaderBoardController, "OpenLeaderBoard");
+            B.Button("Game_BtnRate", mc.window_Game.transform, mc, "TryShowRateDialog");
 
             BuildMessages(mc, messagesController, ui);
 
@@ -278,6 +284,10 @@ namespace Example
                 slot.iconPlus = B.Obj(n + "_Plus", slot.transform);
                 slot.iconSelected = B.Obj(n + "_Selected", slot.transform);
                 slot.gameObject.AddComponent<DragDropSurface_PaletteItem>().paletteItem = slot;
+                // Its event trigger: held down, the long press opens the picker.
+                ClickButton trigger = slot.gameObject.AddComponent<ClickButton>().Set(slot, null);
+                trigger.pressMethod = "Press";
+                trigger.releaseMethod = "Release";
                 if (i >= 4)
                 {
                     LockItem lockItem = B.Add<LockItem>(n + "_Lock", slot.transform);
@@ -318,9 +328,9 @@ namespace Example
             // Tutorial: open the picker, put a colour into the slot, close the picker.
             paletteController.tutorialObjects = new[]
             {
-                Hint("Tutorial_0", bar, "Open the colours"),
-                Hint("Tutorial_1", mc.window_colorsSelect.transform, "Choose a colour for the slot"),
-                Hint("Tutorial_2", mc.window_colorsSelect.transform, "Close the colours and paint"),
+                B.Hidden("Tutorial_0", bar, "Open the colours"),
+                B.Hidden("Tutorial_1", mc.window_colorsSelect.transform, "Choose a colour for the slot"),
+                B.Hidden("Tutorial_2", mc.window_colorsSelect.transform, "Close the colours and paint"),
             };
         }
 
@@ -340,27 +350,11 @@ namespace Example
             return item;
         }
 
-        static Camera Cam(GameObject go, float orthographicSize)
-        {
-            Camera cam = go.AddComponent<Camera>();
-            cam.orthographic = true;
-            cam.orthographicSize = orthographicSize;
-            return cam;
-        }
-
         static AudioSource Sound(string name, Transform parent)
         {
             AudioSource source = B.Add<AudioSource>(name, parent);
             source.clip = AudioClip.Create(name, 4410, 1, 44100, false);
             return source;
-        }
-
-        static GameObject Hint(string name, Transform parent, string text)
-        {
-            GameObject go = B.Obj(name, parent);
-            B.Label(name + "_Label", go.transform, text);
-            go.SetActive(false);
-            return go;
         }
     }
 }

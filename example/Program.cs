@@ -95,7 +95,11 @@ namespace Example
             }
             catch (Exception e)
             {
-                Console.WriteLine("error: " + (e is TargetInvocationException t ? t.InnerException : e).Message);
+                Exception inner = e;
+                while (inner is TargetInvocationException && inner.InnerException != null) inner = inner.InnerException;
+                // A script's own error is kept as the engine keeps it.
+                if (inner != e) Host.Exceptions.Add(inner);
+                Console.WriteLine("error: " + inner.Message);
             }
             return 0;
         }
@@ -109,21 +113,44 @@ namespace Example
             return go;
         }
 
-        /// <summary>A button press: NGUI calls the method by name on the object's scripts.</summary>
+        /// <summary>The event messages NGUI sends to the object under the finger.</summary>
+        static readonly string[] UIEvents = { "OnHover", "OnPress", "OnSelect", "OnClick", "OnDoubleClick", "OnDragStart", "OnDrag", "OnDragOver", "OnDragOut", "OnDragEnd", "OnDrop", "OnKey", "OnTooltip", "OnScroll" };
+
+        /// <summary>
+        /// What a tap reaches, and no more: on a shown object, one of NGUI's event messages to the
+        /// scripts that handle it, or a method that a button the scene built there is wired to (on a
+        /// slider, ARG is the value it is dragged to).
+        /// </summary>
         public static void Send(GameObject go, string method, string arg)
         {
-            foreach (Component c in go.GetComponents<Component>())
+            if (!go.activeInHierarchy)
             {
-                MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
-                if (m == null) continue;
-                object[] a = arg == null ? null : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
-                object result = m.Invoke(c, a);
-                if (result is System.Collections.IEnumerator e) ((MonoBehaviour)c).StartCoroutine(e);
+                Console.WriteLine("hidden: no click");
+                return;
+            }
+            if (UIEvents.Contains(method))
+            {
+                foreach (Component c in go.GetComponents<Component>())
+                {
+                    MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+                    if (m != null)
+                        m.Invoke(c, arg == null ? null : new[] { Convert(arg, m.GetParameters()[0].ParameterType) });
+                }
                 Console.WriteLine("sent " + method);
                 return;
             }
-            throw new ArgumentException("no method " + method + " on " + go.name);
+            ClickButton button = go.GetComponents<ClickButton>().FirstOrDefault(b => b.Wires(method));
+            if (button == null)
+            {
+                Console.WriteLine("not a button: " + go.name + " " + method);
+                return;
+            }
+            UISlider slider = go.GetComponent<UISlider>();
+            if (slider != null && arg != null)
+                slider.value = Mathf.Clamp(Number(arg), 0f, 1f);
+            button.Call(method);
+            Console.WriteLine("sent " + method);
         }
 
         static object Convert(string arg, Type type)

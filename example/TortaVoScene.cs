@@ -9,7 +9,7 @@ namespace Example
     /// <summary>
     /// The picture maker's scene (src/TortaVo), built as the engine's scene file would: the managers
     /// at the root (always active), the game sheet in the world, the UI windows under "UI".
-    /// Buttons are the UIController's handlers: `send UI OnTakePictureButton` and so on.
+    /// Its buttons call the UIController's handlers: `send TakePictureButton OnClick` and so on.
     /// </summary>
     public static class TortaVoScene
     {
@@ -25,9 +25,7 @@ namespace Example
             GameObject cameraObject = B.Asleep("MainCamera", toWake);
             cameraObject.tag = "MainCamera";
             cameraObject.transform.position = new Vector3(0, 0, -10);
-            Camera mainCamera = cameraObject.AddComponent<Camera>();
-            mainCamera.orthographic = true;
-            mainCamera.orthographicSize = 5;
+            Camera mainCamera = B.Cam(cameraObject, 5);
             CameraController cameraController = cameraObject.AddComponent<CameraController>();
             cameraController.mainCamera = mainCamera;
             cameraController.OrthoZoomSpeed = 0.3f;
@@ -36,10 +34,7 @@ namespace Example
 
             GameObject uiCameraObject = B.Obj("UICamera");
             uiCameraObject.transform.position = new Vector3(UIOffset, 0, -10);
-            Camera uiCamera = uiCameraObject.AddComponent<Camera>();
-            uiCamera.orthographic = true;
-            uiCamera.orthographicSize = 1;
-            UICamera.currentCamera = uiCamera;
+            UICamera.currentCamera = B.Cam(uiCameraObject, 1);
 
             // World: the sheet behind the strips, the strips' parent and the number labels' parent.
             SpriteRenderer sheet = B.Add<SpriteRenderer>("Sheet");
@@ -49,19 +44,17 @@ namespace Example
             Transform labelsSpawner = B.Obj("LabelsSpawner").transform;
 
             // Pools: the picture's row strips and the number labels.
-            GameObject stripPrefab = new GameObject("EmptySprite");
+            GameObject stripPrefab = B.Prefab("EmptySprite");
             stripPrefab.tag = "Sequin";
             stripPrefab.layer = SequinLayer;
             stripPrefab.AddComponent<SpriteRenderer>();
             stripPrefab.AddComponent<BoxCollider>();
             stripPrefab.AddComponent<SpriteCell>();
             stripPrefab.AddComponent<PoolableObject>();
-            Host.MakePrefab(stripPrefab);
 
-            GameObject labelPrefab = new GameObject("NumberLabel");
+            GameObject labelPrefab = B.Prefab("NumberLabel");
             labelPrefab.AddComponent<TextMesh>();
             labelPrefab.AddComponent<PoolableObject>();
-            Host.MakePrefab(labelPrefab);
 
             GameObject pools = B.Asleep("PoolSetup", toWake);
             PoolSetup poolSetup = pools.AddComponent<PoolSetup>();
@@ -72,7 +65,8 @@ namespace Example
             });
 
             // UI root, far from the sheet so that UI rays and game rays never meet.
-            Transform ui = B.Obj("UI").transform;
+            ui = B.Obj("UI").transform;
+            UIController uiController = ui.gameObject.AddComponent<UIController>();
             ui.position = new Vector3(UIOffset, 0, 0);
             Sprite emptyCellSprite = B.BlankSprite("EmptyCellSprite");
             Sprite emptyStar = B.BlankSprite("EmptyStar");
@@ -84,9 +78,8 @@ namespace Example
             UIGrid galleryGrid = B.Add<UIGrid>("GalleryGrid", galleryScrollView.transform);
             List<GameObject> cells = new List<GameObject>();
             for (int i = 0; i < GalleryCells; i++)
-                cells.Add(GalleryCell("GalleryCell" + i, i, galleryGrid.transform, emptyCellSprite));
-            GameObject cellPrefab = GalleryCell("GalleryCell", 0, null, emptyCellSprite);
-            Host.MakePrefab(cellPrefab);
+                cells.Add(GalleryCell(B.Obj("GalleryCell" + i, galleryGrid.transform), i, emptyCellSprite));
+            GameObject cellPrefab = GalleryCell(B.Prefab("GalleryCell"), 0, emptyCellSprite);
             GameObject[] rankStars = new GameObject[SizeEdges.Length];
             for (int i = 0; i < rankStars.Length; i++)
             {
@@ -97,12 +90,14 @@ namespace Example
             UILabel rankLabel = B.Label("RankLabel", galleryWindow.transform);
             UILabel picturesLeftLabel = B.Label("PicturesLeftLabel", galleryWindow.transform);
             GameObject soundOff = B.Obj("SoundOffSprite", galleryWindow.transform);
+            UIButton("SoundButton", galleryWindow.transform, "OnSoundButton");
 
-            // Camera window: what is hidden while the screen is captured, the capture button.
+            // Camera window: what is hidden while the screen is captured: the capture and save buttons.
             GameObject cameraWindow = B.Obj("CameraWindow", ui);
             GameObject cameraButtons = B.Obj("CameraButtons", cameraWindow.transform);
-            GameObject takePictureButton = B.Obj("TakePictureButton", cameraButtons.transform);
+            GameObject takePictureButton = UIButton("TakePictureButton", cameraButtons.transform, "OnTakePictureButton");
             takePictureButton.AddComponent<BoxCollider>();
+            UIButton("CameraBackButton", cameraButtons.transform, "OnSettingsBackButton");
             GameObject toastContainer = B.Obj("ToastContainer", ui);
 
             // Settings window: the size slider and the locks on its sizes.
@@ -114,6 +109,9 @@ namespace Example
             GameObject[] sizeLocks = new GameObject[SizeEdges.Length];
             for (int i = 0; i < sizeLocks.Length; i++)
                 sizeLocks[i] = B.Obj("SizeLock" + (i + 1), settingsWindow.transform);
+            UIButton("SettingsImportButton", settingsWindow.transform, "OnSettingsImportButton");
+            UIButton("SettingsAcceptButton", settingsWindow.transform, "OnSettingsAcceptButton");
+            UIButton("SettingsBackButton", settingsWindow.transform, "OnSettingsBackButton");
 
             // Game window: palette, hint button state and the hint's countdown.
             GameObject gameWindow = B.Obj("GameWindow", ui);
@@ -125,6 +123,8 @@ namespace Example
             hintTimeLabel.gameObject.SetActive(false);
             GameObject hintSprite = B.Obj("HintSprite", gameWindow.transform);
             hintSprite.SetActive(false);
+            UIButton("GameBackButton", gameWindow.transform, "OnGameBackButton");
+            UIButton("HintButton", gameWindow.transform, "OnHintButton");
             GameObject hintReady = B.Obj("HintReady", gameWindow.transform);
             GameObject hintWait = B.Obj("HintWait", gameWindow.transform);
             UILabel hintWaitLabel = B.Label("HintWaitLabel", hintWait.transform);
@@ -133,9 +133,10 @@ namespace Example
             UI2DSprite loadingBar = B.Add<UI2DSprite>("LoadingBar", loadingWindow.transform);
             GameObject winWindow = B.Obj("WinWindow", ui);
             B.Label("WinLabel", winWindow.transform, "Picture done!");
+            UIButton("WinBackButton", winWindow.transform, "OnGameBackButton");
 
             // The palette entry the importer spawns per colour.
-            GameObject paletteSpritePrefab = new GameObject("PaletteSprite");
+            GameObject paletteSpritePrefab = B.Prefab("PaletteSprite");
             paletteSpritePrefab.AddComponent<UI2DSprite>();
             paletteSpritePrefab.AddComponent<UIDragScrollView>();
             PaletteSprite paletteSprite = paletteSpritePrefab.AddComponent<PaletteSprite>();
@@ -145,16 +146,13 @@ namespace Example
             paletteSprite.done = B.Obj("Done", paletteSpritePrefab.transform);
             paletteSprite.done.SetActive(false);
             paletteSpritePrefab.AddComponent<NamedByIndex>();
-            Host.MakePrefab(paletteSpritePrefab);
 
-            GameObject gridPrefab = new GameObject("Grid");
+            GameObject gridPrefab = B.Prefab("Grid");
             gridPrefab.AddComponent<SpriteRenderer>().sprite = B.BlankSprite("GridSprite");
-            Host.MakePrefab(gridPrefab);
 
-            GameObject toastPrefab = new GameObject("Toast");
+            GameObject toastPrefab = B.Prefab("Toast");
             toastPrefab.AddComponent<UILabel>();
             toastPrefab.AddComponent<Toast>();
-            Host.MakePrefab(toastPrefab);
 
             Texture2D mask = new Texture2D(BlockPixels, BlockPixels);
 
@@ -211,12 +209,14 @@ namespace Example
             photo.switchoffObjects = new[] { cameraButtons };
             photo.btnTakePicture = takePictureButton;
             photo.productName = "TortaVo";
+            B.Button("SaveDonePictureButton", cameraButtons.transform, photo, "CaptureDonePicture");
 
             TakePicture savePicture = B.Asleep("SavePicture", toWake).AddComponent<TakePicture>();
             savePicture.switchoffObjects = new[] { cameraButtons };
             savePicture.toastPrefab = toastPrefab;
             savePicture.toastContainer = toastContainer;
             savePicture.productName = "TortaVo";
+            B.Button("SavePictureButton", cameraButtons.transform, savePicture, "CapturePicture");
 
             SizeSelectController sizeSelect = B.Asleep("SizeSelect", toWake).AddComponent<SizeSelectController>();
             sizeSelect.SettingsLocks = sizeLocks;
@@ -225,6 +225,7 @@ namespace Example
             sizeSelect.FilledStar = filledStar;
             sizeSelect.VisibleSlider = sizeSlider;
             sizeSelect.InvisibleSlider = sizeSliderInput;
+            sizeSliderInput.gameObject.AddComponent<ClickButton>().Set(sizeSelect, "OnInvisibleSliderValueChange");
 
             // The hint's timed item: its state shows on the hint button; a running hint spends it.
             GameObject hintTimerObject = B.Asleep("HintTimer", toWake);
@@ -253,7 +254,6 @@ namespace Example
             windows.CameraWindow = cameraWindow;
             windows.LoadingWindow = loadingWindow;
 
-            UIController uiController = ui.gameObject.AddComponent<UIController>();
             ui.gameObject.SetActive(false);
             toWake.Add(ui.gameObject);
             uiController.GalleryWindow = galleryWindow;
@@ -273,6 +273,7 @@ namespace Example
             uiController.HintSprite = hintSprite;
             uiController.SoundOffSprite = soundOff;
             uiController.SoundSource = sound.Source;
+            uiController.HintItem = hintItem;
 
             foreach (GameObject go in toWake)
                 go.SetActive(true);
@@ -294,13 +295,24 @@ namespace Example
             return part;
         }
 
-        static GameObject GalleryCell(string name, int index, Transform parent, Sprite emptySprite)
+        /// <summary>The UI root, whose UIController the buttons call; each click first plays the UI's click sound.</summary>
+        static Transform ui;
+
+        static GameObject UIButton(string name, Transform parent, string method)
         {
-            GameObject go = B.Obj(name, parent);
+            GameObject go = B.Button(name, parent, ui.GetComponent<UIController>(), "PlaySound", "Click");
+            go.AddComponent<ClickButton>().Set(ui.GetComponent<UIController>(), method);
+            return go;
+        }
+
+        static GameObject GalleryCell(GameObject go, int index, Sprite emptySprite)
+        {
+            string name = go.name;
             SequinGalleryCell cell = go.AddComponent<SequinGalleryCell>();
+            go.AddComponent<ClickButton>().Set(cell, "OnCellClick");
             cell.index = index;
             cell.state = GalleryStates.Empty;
-            cell.DeleteButton = B.Obj(name + "Delete", go.transform);
+            cell.DeleteButton = B.Button(name + "Delete", go.transform, cell, "OnDeleteButtonClick");
             cell.DeleteButton.SetActive(false);
             cell.EmptyPhotoSprite = B.Obj(name + "EmptyPhoto", go.transform);
             cell.ImagePreview = B.Add<UI2DSprite>(name + "Preview", go.transform);

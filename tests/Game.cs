@@ -54,6 +54,10 @@ namespace Tests
             return go;
         }
 
+        public static bool Active(string name) => Find(name).activeSelf;
+
+        public static void AssertNoExceptions() => Assert.True(Host.Exceptions.Count == 0, string.Join("\n", Host.Exceptions));
+
         public static T Get<T>(string name) where T : Component => Find(name).GetComponent<T>();
 
         public static string Text(string name) => Get<UILabel>(name).text;

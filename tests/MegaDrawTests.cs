@@ -10,6 +10,7 @@ using System.Threading;
 using MegaDraw;
 using UnityEngine;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -17,13 +18,11 @@ namespace Tests
     public class MegaDrawTests
     {
         static MainController Mc => MainController.Instance;
-        static bool Active(string name) => Game.Find(name).activeSelf;
         static SpritePart Tile(int i) => Mc.sprites[i];
         static ColorsInSprite Colors(int tile) => Mc.colorsController.images[0].spritesColors[tile];
         static readonly Color Blue = new Color(0f, 0f, 1f), Red = new Color(1f, 0f, 0f), Blank = new Color(0f, 0f, 0f, 0f);
         /// <summary>The overlay cameras on or off: pixel grid, players, numbers.</summary>
         static string Layers() => string.Concat(new[] { Mc.cam_pixelsGrid, Mc.cam_pixelPlayers, Mc.cam_numbers }.Select(c => c.enabled ? "1" : "0"));
-        static void AssertNoExceptions() => Assert.True(Host.Exceptions.Count == 0, string.Join("\n", Host.Exceptions));
 
         /// <summary>Frames (with a short sleep for the HTTP replies) until the condition holds.</summary>
         static void Until(Func<bool> condition, double timeout = 15)
@@ -220,6 +219,12 @@ namespace Tests
             Assert.Equal(-10f, Mc.numbersController.textMeshes[label].transform.position.z);
             Assert.Equal(1f, PlayerPrefs.GetFloat("achieve_level_PaintPixel"));
             Until(() => PaintedOnServer(495, 62, 1));
+
+            // A pixel another player paints loses its number with the next poll.
+            label = Mc.numbersController.FindTextMeshIndex(496 * 4096 + 0 * 64 + 1);
+            Assert.True(label != -1 && Mc.numbersController.textMeshes[label].transform.position.z != -10f);
+            Paint(NewPlayer(), 496, 1, 0);
+            Until(() => Mc.numbersController.textMeshes[label].transform.position.z == -10f);
             AssertNoExceptions();
         }
 
@@ -325,6 +330,9 @@ namespace Tests
             Assert.All(pc.paletteItems.Skip(4), p => Assert.Equal(PaletteItemState.Locked, p.state));
             Game.Do("send PaletteSlot_4 OnClick");
             Assert.False(Active("Window_ColorsSelect"));
+            Game.Do("send PaletteSlot_4_LockUI OnClick");
+            Assert.Equal((PaletteItemState.CanHaveColor, 2000), (pc.paletteItems[4].state, RewardedVideoController.Instance.currency));
+            Assert.Equal("Buy colors: 1/1", Game.Get<Achieve>("Achieve_BuyColor").label.text);
 
             Game.Do("send Palette_BtnOpenSelect OnClick");
             Assert.True(Active("Window_ColorsSelect") && Active("Tutorial_1"));
@@ -489,10 +497,29 @@ namespace Tests
             Assert.Equal(-1, Mc.paletteController.tutorialState);
             Assert.Same(Mc.paletteController.paletteItems[0], Mc.paletteController.curPaletteItem);
             Assert.Equal(0, Mc.paletteController.curColorIndex);
+        }
 
-            Start(keepSaves: true);
-            Assert.Equal(-1, Mc.paletteController.tutorialState);
-            Assert.Null(Host.Find("Tutorial_0"));
+        [Fact]
+        public void BoughtSlots_LastBuyColorTierClaimed_AchievementCompleteAndIndicatorOff()
+        {
+            Start();
+            Game.Do("send PaletteSlot_4_LockUI OnClick");
+            Game.Do("send PaletteSlot_5_LockUI OnClick");
+            Game.Frames(1);
+            Assert.True(Active("AchievementsIndicator"));
+            Game.Do("send AchievementsButton OnClick");
+            for (int i = 0; i < 6; i++)
+            {
+                Game.Do("send Achieve_BuyColor_Get OnClick");
+                Game.Frames(1);
+            }
+            Achieve a = Game.Get<Achieve>("Achieve_BuyColor");
+            Assert.Equal(15, Pet.CustomCurrencyData.Instance.customCurrency);
+            Assert.Equal("Buy colors: 2/2", a.label.text);
+            Assert.True(a.completeObject.activeSelf);
+            Assert.False(a.btnGetParent.activeSelf);
+            Assert.All(a.dots, d => Assert.True(d.activeSelf));
+            Assert.False(Active("AchievementsIndicator"));
         }
     }
 }

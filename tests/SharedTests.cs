@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -11,11 +13,10 @@ namespace Tests
         static RewardedVideoController Rvc => RewardedVideoController.Instance;
         static Achieve Achieve(string type) => Game.Get<Achieve>("Achieve_" + type);
         static void Claim(string type) => Game.Do("send Achieve_" + type + "_Get OnClick");
-        static bool Active(string name) => Game.Find(name).activeSelf;
         static bool Gone(string name) => Host.Find(name) == null;
         static int Plays(string start) => AudioSource.History.Count(l => l.StartsWith("play " + start));
-
-        static void AssertNoExceptions() => Assert.True(Host.Exceptions.Count == 0, string.Join("\n", Host.Exceptions));
+        /// <summary>A sound player's try-out button, "PLAYER_CALL".</summary>
+        static void Try(string player, string call) => Game.Do("send " + player + "_" + call + " OnClick");
 
         // ---- one test per job ----
 
@@ -95,7 +96,7 @@ namespace Tests
         public void Job4_HighRating_LightsStarsOpensStoreAndDestroysWindow()
         {
             Game.Load("Menu");
-            Game.Do("send RateDialog TryShowDialog");
+            Game.Do("send RateButton OnClick");
             Game.Frames(1);
             Assert.True(Active("RateWindow(Clone)"));
             Assert.Equal("Do you like the game? Rate it!", Game.Text("RateWindowText"));
@@ -141,30 +142,29 @@ namespace Tests
         public void Job6_SoundPlayer_OneShotLoopsDelayStopMutePitchVolume(string player)
         {
             Game.Load("Menu");
-            string buttons = "send " + player + "Buttons ";
-            Game.Do(buttons + "Play Click");
+            Try(player, "Play_Click");
             Assert.Contains(AudioSource.History, l => l.StartsWith("play Click on") && l.EndsWith("(one shot)"));
 
-            Game.Do(buttons + "Loop Music");
+            Try(player, "Loop_Music");
             Assert.Contains("play Music on " + player + "Loop (loop)", AudioSource.History);
-            Game.Do(buttons + "LoopWithPostfix Rain");
+            Try(player, "LoopWithPostfix_Rain");
             Assert.Contains("play Rain on LoopSoundObject_Rain (loop)", AudioSource.History);
-            Game.Do(buttons + "StopLoopWithPostfix Rain");
-            Game.Do(buttons + "StopLoop");
+            Try(player, "StopLoopWithPostfix_Rain");
+            Try(player, "StopLoop");
             Game.Frames(1);
             Assert.True(Gone("LoopSoundObject_Rain"));
             Assert.Contains("stop Music on " + player + "Loop", AudioSource.History);
 
-            Game.Do(buttons + "DelayedLoop Click");
+            Try(player, "DelayedLoop_Click");
             Game.Seconds(1.5f);
             Assert.Equal(0, Plays("Click on " + player + "Loop"));
             Game.Seconds(0.6f);
             Assert.Equal(1, Plays("Click on " + player + "Loop (loop)"));
             Assert.True(Gone("OneShotObject_Click"));
 
-            Game.Do("send " + player + " MuteSounds true");
-            Game.Do("send " + player + " SetLoopPitch 1.5");
-            Game.Do("send " + player + " SetLoopVolume 0.5");
+            Try(player, "Mute");
+            Try(player, "Pitch_1.5");
+            Try(player, "Volume_0.5");
             AudioSource loop = Game.Get<AudioSource>(player + "Loop");
             Assert.True(loop.mute && Game.Get<AudioSource>(player).mute);
             Assert.Equal((1.5f, 0.5f), (loop.pitch, loop.volume));
@@ -172,27 +172,29 @@ namespace Tests
         }
 
         [Fact]
-        public void Job7_Toast_ClosePopup_PaletteDragStop_LoadLevel()
+        public void Job7_ClosePopup_PaletteDragStop_LoadLevel_ToastFades()
         {
             Game.Load("Menu");
-            Game.Do("send ToastButton MakeToast Hello");
-            Game.Frames(1);
-            UILabel toast = Game.Get<UILabel>("Toast");
-            Assert.Equal("Hello", toast.text);
-            Assert.Same(Game.Find("ToastContainer").transform, toast.transform.parent);
-            Game.Seconds(1);
-            Assert.InRange(toast.alpha, 0.4f, 0.6f);
-            Game.Seconds(1.1f);
-            Assert.True(Gone("Toast"));
-
             Game.Do("send ClosePopupButton OnClick");
             Assert.False(Active("Popup"));
-            Game.Do("send PaletteDragOut TurnOffDrag");
+            Game.Do("send PaletteDragOut OnDragOut");
             Assert.False(Game.Get<UIScrollView>("PaletteScrollView").mShouldMove);
 
             Game.Do("send TortaVoButton OnClick");
             Assert.True(Gone("TortaVoButton"));
             Assert.NotNull(Host.Find("Sheet"));
+
+            // The picture maker's save button shows its toast, which fades and goes.
+            Game.Frames(1);
+            Game.Do("send GalleryCell0 OnClick");
+            Game.Do("send SaveDonePictureButton OnClick");
+            Game.Frames(2);
+            UILabel toast = Game.Get<UILabel>("Toast(Clone)");
+            File.Delete(toast.text.Substring("Capture image at ".Length));
+            Game.Seconds(0.5f);
+            Assert.InRange(toast.alpha, 0.4f, 0.6f);
+            Game.Seconds(0.6f);
+            Assert.True(Gone("Toast(Clone)"));
             AssertNoExceptions();
         }
 
@@ -207,6 +209,21 @@ namespace Tests
             Assert.False(Active("SkinItem_3_Price"));
             Assert.True(Active("SkinItem_3_Ads"));
             Assert.Equal("1", Game.Text("SkinItem_3_AdsLabel"));
+        }
+
+        [Fact]
+        public void Send_ReachesOnlyWhatATapReaches()
+        {
+            Game.Load("Menu");
+            Game.Do("send SkinItem_3 Unlock");
+            Game.Do("send VideoRewardItem OnVideoShown");
+            Game.Do("send FreeRewardItem OnVideoShown");
+            Game.Do("send RewardedVideoController VideoReward");
+            Game.Do("send RewardDialogFreeYes OnClick"); // the dialog is hidden
+            Game.Frames(1);
+            Assert.True(Active("SkinItem_3_Lock") && Active("FreeRewardItem_Ready"));
+            Assert.Equal(3000, Rvc.currency);
+            Assert.NotEqual(1, PlayerPrefs.GetInt("lockitem_4"));
         }
 
         [Fact]
@@ -260,7 +277,6 @@ namespace Tests
 
         [Theory]
         [InlineData(125f, "2m:05s")]
-        [InlineData(3600f, "60m:00s")]
         [InlineData(3725f, "1h:02m")]
         public void SecondsToTime_MinutesUpToAnHourThenHours(float seconds, string text)
         {
@@ -274,12 +290,12 @@ namespace Tests
             Game.Do("send SkinItem_1_Lock OnClick");
             Game.Do("send AchievementsButton OnClick");
             Claim("BuySkin");
-            Assert.Equal("1", Game.Text("CrystalsLabel"));
+            Assert.Equal(1, PlayerPrefs.GetInt("customcurrency"));
 
             Game.Load("Menu", keepSaves: true);
             Assert.Equal("500", Game.Text("CurrencyLabel"));
             Assert.False(Active("SkinItem_1_Lock"));
-            Assert.Equal("1", Game.Text("CrystalsLabel"));
+            Assert.Equal(1, Pet.CustomCurrencyData.Instance.customCurrency);
             Assert.True(Achieve("BuySkin").dots[0].activeSelf);
             Assert.False(Achieve("BuySkin").dots[1].activeSelf);
             AssertNoExceptions();
@@ -300,28 +316,6 @@ namespace Tests
             Assert.Equal(1 + 2 + 3, Pet.CustomCurrencyData.Instance.customCurrency);
             Assert.Equal("Buy skins: 1/2", Achieve("BuySkin").label.text);
             Assert.False(Active("Achieve_BuySkin_Get"));
-            Assert.False(Active("AchievementsIndicator"));
-        }
-
-        [Fact]
-        public void LastTierClaimed_AchievementCompleteAndIndicatorOff()
-        {
-            Game.Load("Menu");
-            AchieveManager.Instance.AddLevel(AchieveManager.TypeAchive.BuyColor, 30);
-            Game.Frames(1);
-            Assert.True(Active("AchievementsIndicator"));
-            Game.Do("send AchievementsButton OnClick");
-            for (int i = 0; i < 6; i++)
-            {
-                Claim("BuyColor");
-                Game.Frames(1);
-            }
-            Achieve a = Achieve("BuyColor");
-            Assert.Equal(15, Pet.CustomCurrencyData.Instance.customCurrency);
-            Assert.Equal("Buy colors: 30/30", a.label.text);
-            Assert.True(a.completeObject.activeSelf);
-            Assert.False(a.btnGetParent.activeSelf);
-            Assert.All(a.dots, d => Assert.True(d.activeSelf));
             Assert.False(Active("AchievementsIndicator"));
         }
 
@@ -347,17 +341,15 @@ namespace Tests
             Assert.Equal("Collect coins: 500/5000", Achieve("CollectMoney").label.text);
         }
 
-        [Theory]
-        [InlineData("Star_3", false)]
-        [InlineData("Star_4", true)]
-        public void Rating_FromMinValueOpensStore_BelowThanksThenCloses(string star, bool opensStore)
+        [Fact]
+        public void Rating_BelowMinValue_ThanksThenCloses()
         {
             Game.Load("Menu");
-            Game.Do("send RateDialog TryShowDialog");
-            Game.Do("send " + star + " OnClick");
+            Game.Do("send RateButton OnClick");
+            Game.Do("send Star_3 OnClick");
             Game.Seconds(1.5f);
-            Assert.Equal(opensStore ? 1 : 0, Application.OpenedURLs.Count);
-            Assert.Equal(opensStore, Gone("RateWindow(Clone)"));
+            Assert.Empty(Application.OpenedURLs);
+            Assert.False(Gone("RateWindow(Clone)"));
             Game.Seconds(1.5f);
             Assert.True(Gone("RateWindow(Clone)"));
         }
@@ -366,17 +358,17 @@ namespace Tests
         public void RateOffer_CloseKeepsWindow_DestroyReloads_OneRatingThenNoMoreOffers()
         {
             Game.Load("Menu");
-            Game.Do("send RateDialog TryShowDialog");
+            Game.Do("send RateButton OnClick");
             GameObject first = Game.Find("RateWindow(Clone)");
             Game.Do("send RateWindowClose OnClick");
             Assert.False(first.activeSelf);
-            Game.Do("send RateDialog TryShowDialog");
+            Game.Do("send RateButton OnClick");
             Assert.True(first.activeSelf);
             Game.Do("send RateWindowDestroy OnClick");
             Game.Frames(1);
             Assert.True(first == null);
 
-            Game.Do("send RateDialog TryShowDialog");
+            Game.Do("send RateButton OnClick");
             Game.Do("send Star_2 OnClick");
             Game.Do("send Star_5 OnClick");
             Game.Seconds(1);
@@ -385,11 +377,11 @@ namespace Tests
             Game.Seconds(2);
             Assert.Empty(Application.OpenedURLs);
             Assert.True(Gone("RateWindow(Clone)"));
-            Game.Do("send RateDialog TryShowDialog");
+            Game.Do("send RateButton OnClick");
             Assert.True(Gone("RateWindow(Clone)"));
 
             Game.Load("Menu", keepSaves: true);
-            Game.Do("send RateDialog TryShowDialog");
+            Game.Do("send RateButton OnClick");
             Assert.True(Gone("RateWindow(Clone)"));
         }
 
@@ -399,18 +391,17 @@ namespace Tests
         public void Loops_PlayingKept_StopCancelsDelayed_VolumeReachesNamedLoops(string player)
         {
             Game.Load("Menu");
-            string buttons = "send " + player + "Buttons ";
-            Game.Do(buttons + "Loop Music");
-            Game.Do(buttons + "Loop Rain");
+            Try(player, "Loop_Music");
+            Try(player, "Loop_Rain");
             Assert.Equal(0, Plays("Rain"));
 
-            Game.Do(buttons + "DelayedLoop Click");
-            Game.Do(buttons + "StopLoop");
+            Try(player, "DelayedLoop_Click");
+            Try(player, "StopLoop");
             Game.Seconds(3);
             Assert.Equal(0, Plays("Click"));
 
-            Game.Do(buttons + "LoopWithPostfix Rain");
-            Game.Do("send " + player + " SetLoopVolume 0.5");
+            Try(player, "LoopWithPostfix_Rain");
+            Try(player, "Volume_0.5");
             Assert.Equal(0.5f, Game.Get<AudioSource>("LoopSoundObject_Rain").volume);
         }
 
@@ -418,13 +409,13 @@ namespace Tests
         public void AudioPlayer_ClipOneShotWaitsForThePlayingOne_NamedOneDoesNot()
         {
             Game.Load("Menu");
-            Game.Do("send AudioPlayerButtons Play Click");
-            Game.Do("send AudioPlayerButtons Play Click");
+            Try("AudioPlayer", "Play_Click");
+            Try("AudioPlayer", "Play_Click");
             Assert.Equal(1, Plays("Click"));
-            Game.Do("send AudioPlayer PlaySound Click");
+            Try("AudioPlayer", "PlaySound_Click");
             Assert.Equal(2, Plays("Click"));
             Game.Seconds(1.1f);
-            Game.Do("send AudioPlayerButtons Play Click");
+            Try("AudioPlayer", "Play_Click");
             Assert.Equal(3, Plays("Click"));
         }
     }

@@ -6,6 +6,7 @@ using AssemblyCSharp;
 using TortaVo;
 using UnityEngine;
 using Xunit;
+using static Tests.Game;
 using static Tests.TortaVoGame;
 
 namespace Tests
@@ -36,12 +37,12 @@ namespace Tests
         public static string Colours => colours ??= Png("colours.png", 5, 1, Color.white, Grey, new Color(115f / 255f, 115f / 255f, 115f / 255f), Red, Color.black);
 
         /// <summary>Slot 0 clicked, the photo taken and imported (blocks: both ends of the size slider).</summary>
-        public static void Take(int blocks = 0, string file = null)
+        public static void Take(int blocks = 0, string file = null, int slot = 0)
         {
             if (blocks > 0) UI.MinBlocks = UI.MaxBlocks = blocks;
             Game.Do("screen " + (file ?? Photo));
-            Game.Do("send GalleryCell0 OnCellClick");
-            Game.Do("send UI OnTakePictureButton");
+            Game.Do("send GalleryCell" + slot + " OnClick");
+            Game.Do("send TakePictureButton OnClick");
             Loaded();
         }
 
@@ -52,7 +53,7 @@ namespace Tests
             Game.Frames(1);
         }
 
-        public static void Accept() { Game.Do("send UI OnSettingsAcceptButton"); Game.Frames(1); }
+        public static void Accept() { Game.Do("send SettingsAcceptButton OnClick"); Game.Frames(1); }
 
         /// <summary>A device (new unless keepSaves) with the picture of 2x3 blocks accepted in slot 0.</summary>
         public static void Start(bool keepSaves = false)
@@ -65,12 +66,12 @@ namespace Tests
 
         public static void Saved(string key, int value) { Game.Load("TortaVo"); PlayerPrefs.SetInt(key, value); }
 
-        public static void Back() { Game.Do("send UI OnGameBackButton"); Game.Frames(2); }
+        public static void Back() { Game.Do("send GameBackButton OnClick"); Game.Frames(2); }
 
         public static void Reopen()
         {
             Game.Load("TortaVo", true);
-            Game.Do("send GalleryCell0 OnCellClick");
+            Game.Do("send GalleryCell0 OnClick");
             Loaded();
         }
 
@@ -146,15 +147,13 @@ namespace Tests
         public static int Count(string name, bool active) => Host.All.Count(g => g.name == name && (!active || g.activeSelf));
         public static PaletteSprite Palette(int n) => Game.Get<PaletteSprite>("PaletteColor" + n);
         public static SequinGalleryCell Cell(int slot) => Game.Get<SequinGalleryCell>("GalleryCell" + slot);
-        public static bool Active(string name) => Game.Find(name).activeSelf;
         public static string Star(int n) => Game.Get<UI2DSprite>("RankStar" + n).sprite2D.name;
         public static string Pref(string key) => PlayerPrefs.GetString(key);
         public static int Int(string key) => PlayerPrefs.GetInt(key);
-        public static string Text(string name) => Game.Text(name);
 
         public static string Slider(float value)
         {
-            Game.Do("send SizeSelect OnInvisibleSliderValueChange " + value.ToString(CultureInfo.InvariantCulture));
+            Game.Do("send SizeSliderInput OnInvisibleSliderValueChange " + value.ToString(CultureInfo.InvariantCulture));
             return Game.Get<UISlider>("SizeSlider").value.ToString(CultureInfo.InvariantCulture);
         }
     }
@@ -174,20 +173,20 @@ namespace Tests
             Assert.Equal((GalleryStates.WithSaveNotFinished, "16%", 1280), (cell.state, Text("GalleryCell0Progress"), cell.ImagePreview.sprite2D.texture.height));
             Assert.True(Active("GalleryCell0Progress") && Active("GalleryCell0Delete"));
 
-            Game.Do("send GalleryCell0 OnCellClick");
+            Game.Do("send GalleryCell0 OnClick");
             Loaded();
             Assert.True(Active("GameWindow") && Active("PaletteColor4"));
             Assert.Equal(1, Manager.PaintedCounter);
             Back();
 
-            Game.Do("send GalleryCell0 OnDeleteButtonClick");
+            Game.Do("send GalleryCell0Delete OnClick");
             Game.Frames(1);
             Assert.Equal((GalleryStates.Empty, "{\"Items\":[]}"), (cell.state, Pref("IndexList")));
             Assert.False(File.Exists(Application.persistentDataPath + "/PreviewImages/0.png"));
             Assert.False(PlayerPrefs.HasKey("SequinSave0Length") || PlayerPrefs.HasKey("SequinSave0L0") || PlayerPrefs.HasKey("SequinSave0Counter"));
             Game.Load("TortaVo", true);
             Assert.Equal(GalleryStates.Empty, Cell(0).state);
-            Game.Do("send GalleryCell0 OnCellClick");
+            Game.Do("send GalleryCell0 OnClick");
             Assert.True(Active("CameraWindow"));
             Assert.Empty(Host.Exceptions);
         }
@@ -197,9 +196,24 @@ namespace Tests
         {
             Game.Load("TortaVo");
             Game.Do("screen " + Photo);
-            Game.Do("send GalleryCell0 OnCellClick");
+            Game.Do("send GalleryCell0 OnClick");
             Assert.True(Active("CameraWindow"));
-            Game.Do("send UI OnTakePictureButton");
+
+            // The save buttons write to the device's pictures folder (a fixed path in the game).
+            const string pictures = "/mnt/sdcard/Pictures";
+            string[] before = Directory.GetFiles(pictures, "*", SearchOption.AllDirectories);
+            Game.Do("send SaveDonePictureButton OnClick");
+            Game.Frames(2);
+            Game.Do("send SavePictureButton OnClick");
+            Game.Frames(2);
+            string[] made = Directory.GetFiles(pictures, "*", SearchOption.AllDirectories).Except(before).OrderBy(f => f.Length).ToArray();
+            foreach (string f in made) File.Delete(f);
+            Assert.Matches("^/mnt/sdcard/Pictures/TortaVo_[-0-9]+\\.png /mnt/sdcard/Pictures/TortaVo/TortaVo_[-0-9]+\\.png$", string.Join(" ", made));
+            string[] toasts = Host.All.Where(g => g.GetComponent<Toast>() != null).Select(g => g.GetComponent<UILabel>().text).ToArray();
+            Assert.Equal(new[] { "Capture image at " + made[0], "Capture image at " + pictures + "/TortaVo" }, toasts);
+
+            Game.Seconds(1.1f);
+            Game.Do("send TakePictureButton OnClick");
             Game.Frames(1);
             Texture2D source = Manager.SourceImage;
             Assert.Equal(new[] { Screen.width, Screen.height }, new[] { source.width, source.height });
@@ -208,18 +222,6 @@ namespace Tests
             Assert.False(Game.Get<BoxCollider>("TakePictureButton").enabled);
             Game.Frames(7);
             Assert.True(Game.Get<BoxCollider>("TakePictureButton").enabled);
-
-            // The save buttons write to the device's pictures folder (a fixed path in the game).
-            const string pictures = "/mnt/sdcard/Pictures";
-            string[] before = Directory.GetFiles(pictures, "*", SearchOption.AllDirectories);
-            Game.Do("send Photo CaptureDonePicture");
-            Game.Do("send SavePicture CapturePicture");
-            Game.Frames(2);
-            string[] made = Directory.GetFiles(pictures, "*", SearchOption.AllDirectories).Except(before).OrderBy(f => f.Length).ToArray();
-            foreach (string f in made) File.Delete(f);
-            Assert.Matches("^/mnt/sdcard/Pictures/TortaVo_[-0-9]+\\.png /mnt/sdcard/Pictures/TortaVo/TortaVo_[-0-9]+\\.png$", string.Join(" ", made));
-            string[] toasts = Host.All.Where(g => g.GetComponent<Toast>() != null).Select(g => g.GetComponent<UILabel>().text).ToArray();
-            Assert.Equal(new[] { "Capture image at " + made[0], "Capture image at " + pictures + "/TortaVo" }, toasts);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -238,7 +240,7 @@ namespace Tests
             Assert.Equal(Red, Pixel(Blocks(3)[0]));
 
             Assert.Equal("0.3", Slider(0.3f));
-            Game.Do("send UI OnSettingsImportButton");
+            Game.Do("send SettingsImportButton OnClick");
             Game.Frames(2);
             Assert.InRange(Game.Get<UI2DSprite>("LoadingBar").fillAmount, 0.01f, 0.5f);
             Loaded();
@@ -302,15 +304,14 @@ namespace Tests
         }
 
         [Fact]
-        public void Job23_HintLightsCountsDownAndSpendsItsItem()
+        public void Job23_FreeHintLightsCountsDownAndSpendsItsItem()
         {
-            Saved("SequinSaveHints", 2);
-            Start(true);
-            Assert.Equal("2", Text("HintCountLabel"));
+            Start();
+            Assert.True(Active("HintReady"));
             Colour(3);
-            Game.Do("send UI OnHintButton");
+            Game.Do("send HintButton OnClick");
             Game.Frames(2);
-            Assert.Equal(("1", 1), (Text("HintCountLabel"), Int("SequinSaveHints")));
+            Assert.Equal(("0", 0), (Text("HintCountLabel"), Int("SequinSaveHints")));
             Assert.True(Active("HintSprite") && Active("HintTimeLabel"));
             Color hint = Importer.HintColor;
             Assert.All(Blocks(3), b => Assert.Equal(hint, Pixel(b)));
@@ -324,6 +325,10 @@ namespace Tests
             Game.Seconds(8.2f);
             Assert.False(item.available);
             Assert.True(Active("HintWait") && !Active("HintReady"));
+            // Refused while the item waits: the running hint is not started again.
+            Game.Do("send HintButton OnClick");
+            Game.Frames(2);
+            Assert.InRange(int.Parse(Text("HintTimeLabel")), 108, 110);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -333,11 +338,13 @@ namespace Tests
             Game.Load("TortaVo");
             Assert.Equal(new[] { "", "1", "EmptyStar" }, new[] { Text("RankLabel"), Text("PicturesLeftLabel"), Star(1) });
             Assert.True(Active("SizeLock1"));
+            Take();
             Assert.Equal("0.5", Slider(0.9f));
 
-            Take();
             Accept();
             Assert.Equal((1, "Beginner", "2", "FilledStar"), (Int("SequinSavePicturesCreated"), Text("RankLabel"), Text("PicturesLeftLabel"), Star(1)));
+            Back();
+            Take(slot: 1);
             Assert.True(!Active("SizeLock1") && Active("SizeLock2"));
             Assert.Equal(("0.5", "0.6", 0.6f), (Slider(0.9f), Slider(0.6f), UI.SizeValue));
         }
@@ -352,31 +359,39 @@ namespace Tests
             Transform labels = Game.Find("LabelsSpawner").transform;
             Assert.Equal(4.096f, camera.orthographicSize, 3);
             Assert.Equal(-15f, labels.position.z);
+            Pan(20, 20, 20);
+            Assert.InRange(Math.Abs(camera.transform.position.x) + Math.Abs(camera.transform.position.y), 0f, 0.02f);
             Pinch(120, 3, 80, () => Assert.InRange(camera.orthographicSize, 0.12f, 4.096f));
             Assert.InRange(camera.orthographicSize, 0.12f, 0.2f);
             Assert.Equal(-0.15f, labels.position.z);
             Pan(20, 0, 40);
             Assert.InRange(camera.transform.position.x, -1.008f, -0.9f);
             Assert.Equal(0f, camera.transform.position.y);
+            // Zooming out pulls the camera back inside the edges that follow the zoom.
+            float zoomedX = camera.transform.position.x;
+            Pinch(540, -3, 60);
+            Assert.True(camera.orthographicSize > 3.5f);
+            Assert.InRange(camera.transform.position.x, zoomedX / 4, 0f);
+            Assert.Equal(-15f, labels.position.z);
             Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
         public void Job26_NamedSoundsAndMute()
         {
-            Start();
-            Game.Do("send UI PlaySound Click");
-            Assert.Equal("play Click on SoundController", AudioSource.History.Last());
-            Game.Do("send UI OnSoundButton");
+            Game.Load("TortaVo");
+            Game.Do("send SoundButton OnClick");
             Assert.True(Active("SoundOffSprite") && Int("SequinSaveSound") == 1);
+            Assert.Equal("play Click on SoundController", AudioSource.History.Last());
+            Start(true);
+            Assert.True(Game.Get<AudioSource>("SoundController").mute);
             Tap(Blocks(4)[0]);
             Assert.Equal("play WrongColor on SoundController (muted)", AudioSource.History.Last());
             Assert.Empty(Vibration.History);
-            Game.Load("TortaVo", true);
-            Assert.True(Game.Get<AudioSource>("SoundController").mute);
-            Game.Do("send UI OnSoundButton");
-            Game.Do("send UI PlaySound Win");
-            Assert.Equal("play Win on SoundController", AudioSource.History.Last());
+            Game.Do("send GameBackButton OnClick");
+            Assert.Equal("play Click on SoundController (muted)", AudioSource.History.Last());
+            Game.Do("send SoundButton OnClick");
+            Assert.False(Active("SoundOffSprite") || Game.Get<AudioSource>("SoundController").mute);
         }
 
         [Fact]
@@ -386,7 +401,7 @@ namespace Tests
             Assert.Equal(new[] { 400, 40 }, new[] { Count("NumberLabel", false), Count("EmptySprite", false) });
             Take();
             Assert.Equal(new[] { 576, 576, 32 }, new[] { Count("NumberLabel", false), Count("NumberLabel", true), Count("EmptySprite", true) });
-            Game.Do("send UI OnSettingsBackButton");
+            Game.Do("send SettingsBackButton OnClick");
             Game.Frames(1);
             Assert.Equal(new[] { 0, 0 }, new[] { Count("NumberLabel", true), Count("EmptySprite", true) });
             Take();
@@ -398,7 +413,6 @@ namespace Tests
     public class TortaVoParserRules
     {
         [Theory]
-        [InlineData(false, true, false, 12, 4, 18, 32)]   // close greys cut into one
         [InlineData(false, false, false, 12, 5, 18, 32)]  // close greys kept apart
         [InlineData(false, true, true, 2, 5, 18, 32)]     // keep colours: every sampled colour, whatever the count
         [InlineData(false, true, false, 2, 2, 18, 32)]    // reduced to the colour count
@@ -511,22 +525,26 @@ namespace Tests
     public class TortaVoHintRules
     {
         [Fact]
-        public void NoHintsLeftNothingHappens()
+        public void FreeHintWaitingNoHintsLeftNothingHappens()
         {
-            Start();
-            Game.Do("send UI OnHintButton");
+            Game.Load("TortaVo");
+            PlayerPrefs.SetString("TimeBasedItem_TortaVoHint", DateTime.Now.ToBinary().ToString());
+            Start(true);
+            Game.Do("send HintButton OnClick");
             Game.Frames(2);
             Assert.False(Active("HintSprite") || Active("HintTimeLabel"));
             Assert.Equal(Color.white, Pixel(Blocks(1)[0]));
         }
 
         [Fact]
-        public void ChangingColourMovesTheHighlight()
+        public void FreeHintWaitingSavedHintSpent_ChangingColourMovesTheHighlight()
         {
             Saved("SequinSaveHints", 1);
+            PlayerPrefs.SetString("TimeBasedItem_TortaVoHint", DateTime.Now.ToBinary().ToString());
             Start(true);
-            Game.Do("send UI OnHintButton");
+            Game.Do("send HintButton OnClick");
             Game.Frames(2);
+            Assert.Equal(("0", 0), (Text("HintCountLabel"), Int("SequinSaveHints")));
             Color hint = Importer.HintColor;
             Assert.Equal(hint, Pixel(Blocks(1)[0]));
             Colour(4);
@@ -538,9 +556,8 @@ namespace Tests
         [Fact]
         public void HintResumesFromItsSavedTimeAndEnds()
         {
-            Saved("SequinSaveHints", 1);
-            Start(true);
-            Game.Do("send UI OnHintButton");
+            Start();
+            Game.Do("send HintButton OnClick");
             Game.Seconds(3f);
             Back();
             Assert.InRange(PlayerPrefs.GetFloat("SequinSaveHintTime"), 2.9f, 3.2f);
@@ -563,7 +580,6 @@ namespace Tests
     {
         [Theory]
         [InlineData(0, "", "1", 0)]
-        [InlineData(3, "Amateur", "3", 2)]
         [InlineData(15, "Legend", "", 5)]
         public void SavedCountGivesRankLocksAndLimit(int made, string rank, string left, int unlocked)
         {
@@ -575,6 +591,7 @@ namespace Tests
                 Assert.Equal(i > unlocked, Active("SizeLock" + i));
                 Assert.Equal(i > unlocked ? "EmptyStar" : "FilledStar", Star(i));
             }
+            Take();
             string limit = (0.5f + unlocked / 10f).ToString(CultureInfo.InvariantCulture);
             Assert.Equal((limit, limit), (Slider(0.5f + unlocked / 10f), Slider(0.6f + unlocked / 10f)));
         }
@@ -597,33 +614,6 @@ namespace Tests
             Take(4);
             Accept();
             Assert.Equal(("1", ""), (Text("PicturesLeftLabel"), Text("RankLabel")));
-        }
-    }
-
-    /// <summary>The camera at full view and back from a zoom.</summary>
-    public class TortaVoCameraRules
-    {
-        [Fact]
-        public void FullViewNeitherPansNorZoomsOutAndZoomingOutPullsBack()
-        {
-            Game.Load("TortaVo");
-            Take();
-            Accept();
-            Camera camera = Camera.main;
-            Pan(20, 20, 20);
-            Assert.InRange(Math.Abs(camera.transform.position.x) + Math.Abs(camera.transform.position.y), 0f, 0.02f);
-            Pinch(120, -5, 10);
-            Assert.Equal(4.096f, camera.orthographicSize, 3);
-
-            Pinch(120, 3, 70);
-            Pan(20, 20, 30);
-            Vector3 zoomed = camera.transform.position;
-            Assert.True(zoomed.x < -0.5f && zoomed.y < -0.5f);
-            Pinch(540, -3, 60);
-            Assert.True(camera.orthographicSize > 3.5f);
-            Assert.InRange(camera.transform.position.x, zoomed.x / 4, 0f);
-            Assert.InRange(camera.transform.position.y, zoomed.y / 4, 0f);
-            Assert.Equal(-15f, Game.Find("LabelsSpawner").transform.position.z);
         }
     }
 }

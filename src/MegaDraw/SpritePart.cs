@@ -54,7 +54,13 @@ namespace MegaDraw
             for (int i = 0; i < pixels.Length; i++)
             {
                 int bits = "0123456789abcdef".IndexOf(char.ToLowerInvariant(_info[i / 4]));
+                bool wasPainted = cs.isPaint[i];
                 cs.isPaint[i] = (bits & (8 >> (i % 4))) != 0;
+                // Painted by another player since the last reply: its number goes, as on a tap.
+                if (cs.isPaint[i] && !wasPainted)
+                {
+                    mc.numbersController.OffCertainNumber(spriteIndex, i % 64, i / 64);
+                }
                 pixels[i] = cs.isPaint[i] ? image.palette[cs.colors[i]] : blankColor;
             }
 

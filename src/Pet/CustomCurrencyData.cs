@@ -9,24 +9,15 @@ namespace Pet {
         public static CustomCurrencyData Instance;
 
         public int customCurrency;
-        public UILabel customCurrencyLabel;
 
         private void Awake() {
             Instance = this;
             customCurrency = PlayerPrefs.GetInt("customcurrency", 0);
-            UpdateLabel();
         }
 
         public void AddCustomCurrency(int value) {
             customCurrency += value;
             PlayerPrefs.SetInt("customcurrency", customCurrency);
-            UpdateLabel();
-        }
-
-        private void UpdateLabel() {
-            if(customCurrencyLabel != null) {
-                customCurrencyLabel.text = customCurrency.ToString();
-            }
         }
     }
 }

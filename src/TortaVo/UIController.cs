@@ -58,6 +58,10 @@ namespace TortaVo
         public GameObject HintSprite;
         public GameObject SoundOffSprite;
         public AudioSource SoundSource;
+        /// <summary>
+        /// The free hint, once per period (HintTimer spends it once the hint has shown).
+        /// </summary>
+        public TimeBasedItem HintItem;
 
         private UISettingsData _settings;
 
@@ -155,13 +159,19 @@ namespace TortaVo
             _showWindow(GalleryWindow);
         }
 
+        /// <summary>
+        /// The free hint while its item is available, else a saved hint if one is left.
+        /// </summary>
         public void OnHintButton()
         {
-            if (_settings.hintCount > 0)
+            if (HintItem.available || _settings.hintCount > 0)
             {
-                _settings.hintCount--;
-                GameManager.instance.SetSettingsData(_settings);
-                _applySettings();
+                if (!HintItem.available)
+                {
+                    _settings.hintCount--;
+                    GameManager.instance.SetSettingsData(_settings);
+                    _applySettings();
+                }
                 _showHint();
                 if (OnGameHintModeOn != null)
                     OnGameHintModeOn(0);

@@ -9,16 +9,10 @@ namespace UnityEngine
     {
         public float length { get; private set; }
 
-        /// <summary>Host entry: a clip of the given name and length in seconds.</summary>
-        public static AudioClip Create(string name, float length)
-        {
-            return new AudioClip { name = name, length = length };
-        }
-
         /// <summary>The engine's form: the length is lengthSamples / frequency (no samples are kept).</summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return Create(name, (float)lengthSamples / frequency);
+            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
         }
     }
 

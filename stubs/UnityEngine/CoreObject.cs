@@ -53,8 +53,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
-        /// <summary>Calls the parameterless method (any visibility) on every component of the object.</summary>
-        public void SendMessage(string methodName) { Host.Send(owner, methodName); }
     }
 
     public class Behaviour : Component

@@ -265,15 +265,5 @@ namespace UnityEngine
             messages[(type, name)] = found;
             return found;
         }
-
-        /// <summary>Calls the parameterless method of that name (any visibility) on every component.</summary>
-        internal static void Send(GameObject go, string methodName)
-        {
-            foreach (Component c in go.components.ToArray())
-            {
-                MethodInfo method = FindMessage(c.GetType(), methodName);
-                if (method != null) Guard(() => method.Invoke(c, null));
-            }
-        }
     }
 }
