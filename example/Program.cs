@@ -156,8 +156,6 @@ namespace Example
         static object Convert(string arg, Type type)
         {
             if (type == typeof(GameObject)) return Find(arg);
-            if (typeof(Component).IsAssignableFrom(type)) return Find(arg).GetComponent(type);
-            if (type.IsEnum) return Enum.Parse(type, arg);
             return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
         }
 
