@@ -500,20 +500,27 @@ namespace Tests
         }
 
         [Fact]
-        public void BoughtSlots_LastBuyColorTierClaimed_AchievementCompleteAndIndicatorOff()
+        public void BoughtSlots_TiersFromKeyCount_ClaimsUntilNextTier_LastTierCompletes()
         {
             Start();
             Game.Do("send PaletteSlot_4_LockUI OnClick");
-            Game.Do("send PaletteSlot_5_LockUI OnClick");
-            Game.Frames(1);
-            Assert.True(Active("AchievementsIndicator"));
             Game.Do("send AchievementsButton OnClick");
-            for (int i = 0; i < 6; i++)
+            Achieve a = Game.Get<Achieve>("Achieve_BuyColor");
+            // 2 keys: tiers 1, 1, 1, 1, 2.
+            Assert.Equal(new float[] { 1, 1, 1, 1, 2 }, a.levels);
+            for (int i = 0; i < 5; i++) // the fifth tier needs 2: refused
             {
                 Game.Do("send Achieve_BuyColor_Get OnClick");
                 Game.Frames(1);
             }
-            Achieve a = Game.Get<Achieve>("Achieve_BuyColor");
+            Assert.Equal((1 + 2 + 3 + 4, "Buy colors: 1/2"), (Pet.CustomCurrencyData.Instance.customCurrency, a.label.text));
+            Assert.False(Active("Achieve_BuyColor_Get") || Active("AchievementsIndicator"));
+
+            Game.Do("send PaletteSlot_5_LockUI OnClick");
+            Game.Frames(1);
+            Assert.True(Active("AchievementsIndicator"));
+            Game.Do("send Achieve_BuyColor_Get OnClick");
+            Game.Frames(1);
             Assert.Equal(15, Pet.CustomCurrencyData.Instance.customCurrency);
             Assert.Equal("Buy colors: 2/2", a.label.text);
             Assert.True(a.completeObject.activeSelf);

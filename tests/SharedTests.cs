@@ -302,24 +302,6 @@ namespace Tests
         }
 
         [Fact]
-        public void BoughtItems_SetTiersFromKeyCount_CrystalClaimsUntilNextTier()
-        {
-            Game.Load("Menu");
-            Game.Do("send SkinItem_1_Lock OnClick");
-            Game.Do("send AchievementsButton OnClick");
-            // 3 keys: tiers 1, 1, 1, 2, 3.
-            Assert.Equal(new float[] { 1, 1, 1, 2, 3 }, Achieve("BuySkin").levels);
-            for (int i = 0; i < 3; i++)
-                Claim("BuySkin");
-            Claim("BuySkin"); // the fourth tier needs 2: refused
-            Game.Frames(1);
-            Assert.Equal(1 + 2 + 3, Pet.CustomCurrencyData.Instance.customCurrency);
-            Assert.Equal("Buy skins: 1/2", Achieve("BuySkin").label.text);
-            Assert.False(Active("Achieve_BuySkin_Get"));
-            Assert.False(Active("AchievementsIndicator"));
-        }
-
-        [Fact]
         public void TimeCounter_ReportsInBatchesOfSaveTime()
         {
             Game.Load("Menu");
