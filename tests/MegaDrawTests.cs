@@ -451,6 +451,36 @@ namespace Tests
             if (message == null) Assert.Equal("135", Game.Text("ImageSelect_CountPlayers"));
         }
 
+        [Fact]
+        public void MegaDrawConnect_OnIosTheIosVersionIsChecked()
+        {
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            try
+            {
+                using (new FakeServer(path => path == "/DrawServer/Connect.php" ? Reply().Replace("\"iosVer\":1.0", "\"iosVer\":1.1") : null))
+                {
+                    Game.Load("MegaDraw");
+                    Until(() => Active("Window_Message") || Active("Window_ImageSelect"));
+                }
+            }
+            finally { Application.platform = RuntimePlatform.Android; }
+            Assert.True(Active("Message_WrongVersionApp"));
+        }
+
+        [Fact]
+        public void MegaDrawPictureData_ColoursOfEqualCount_BothInThePaletteInTheOrderFound()
+        {
+            Game.Server();
+            Game.Load("MegaDraw");
+            ColorsController cc = Mc.colorsController;
+            cc.tex = new Texture2D(2048, 2048);
+            // The bottom half red, the top half (read first) blue.
+            cc.tex.SetPixels(Enumerable.Range(0, 2048 * 2048).Select(i => i < 2048 * 1024 ? Red : Blue).ToArray());
+            cc.ParseImageToColorsArrays();
+            Assert.Equal(new[] { Blue, Red }, cc.images[0].palette);
+            Assert.All(Colors(1023).colors, c => Assert.Equal(1, c));
+        }
+
         [Theory]
         [InlineData(528, "049505270559049605280560049705290561")]
         [InlineData(31, "0030006200310063")]
@@ -497,6 +527,17 @@ namespace Tests
             Assert.Equal(-1, Mc.paletteController.tutorialState);
             Assert.Same(Mc.paletteController.paletteItems[0], Mc.paletteController.curPaletteItem);
             Assert.Equal(0, Mc.paletteController.curColorIndex);
+        }
+
+        [Fact]
+        public void MegaDrawPalette_SlotWithNoColourSavedForTheNextPictureIsEmpty()
+        {
+            Start();
+            Game.Do("drop ColorSelect_1 PaletteSlot_1");
+            Mc.colorsController.images = new[] { Mc.colorsController.images[0], Mc.colorsController.images[0] };
+            Mc.currentImage = 1;
+            Mc.paletteController.Initialization();
+            Assert.Equal((-1, PaletteItemState.CanHaveColor), (Mc.paletteController.paletteItems[1].colorIndex, Mc.paletteController.paletteItems[1].state));
         }
 
         [Fact]

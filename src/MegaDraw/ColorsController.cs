@@ -64,12 +64,11 @@ namespace MegaDraw
                 }
             }
 
-            SortedDictionary<int, Color> tempSortDict = new SortedDictionary<int, Color>();
+            SortedDictionary<(int, int), Color> tempSortDict = new SortedDictionary<(int, int), Color>();
             foreach (var key in tempDict.Keys)
             {
-                // Two colours with the same pixel count share a key and Add throws, so the counts
-                // must be distinct.
-                tempSortDict.Add(tempDict[key], key);
+                // Two colours with the same pixel count keep the order they were found in.
+                tempSortDict.Add((tempDict[key], tempSortDict.Count), key);
             }
 
             foreach (var value in tempSortDict.Values)

@@ -302,7 +302,7 @@ namespace MegaDraw
         {
             // Compared as one-decimal text on every platform: 1.2 needs Application.version to be
             // exactly "1.2".
-            if(Application.version != responseData.androidVer.ToString("0.0", CultureInfo.InvariantCulture))
+            if(Application.version != (Application.platform == RuntimePlatform.IPhonePlayer ? responseData.iosVer : responseData.androidVer).ToString("0.0", CultureInfo.InvariantCulture))
             {
                 mc.ShowMessage(MessagesController_PreparedMessage.WrongVersionApp);
             }

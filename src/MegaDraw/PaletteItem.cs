@@ -188,6 +188,7 @@ namespace MegaDraw
         public void LoadColorFromPP()
         {
             int _colorIndex = PlayerPrefs.GetInt("PaletteItem_" + paletteIndex + "_image_" + mc.currentImage + "_color", -1);
+            colorIndex = _colorIndex;
 
             // A stored index is used directly into colorSelectItems, so those must already be
             // initialised for this image.

@@ -14,9 +14,11 @@ namespace UnityEngine
         ChineseTraditional, Unknown
     }
 
+    public enum RuntimePlatform { Android, IPhonePlayer }
+
     /// <summary>
     /// Settings from the environment (UNITY_PERSISTENT_DATA_PATH, UNITY_APP_VERSION,
-    /// UNITY_SYSTEM_LANGUAGE) with plain defaults; the setters are for the host and tests.
+    /// UNITY_SYSTEM_LANGUAGE, UNITY_PLATFORM) with plain defaults; the setters are for the host and tests.
     /// </summary>
     public static class Application
     {
@@ -30,6 +32,9 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage { get; set; } =
             Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE"), true, out SystemLanguage language) ? language : SystemLanguage.English;
+
+        public static RuntimePlatform platform { get; set; } =
+            Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_PLATFORM"), true, out RuntimePlatform value) ? value : RuntimePlatform.Android;
 
         /// <summary>Prints the URL ("[url] ...") and keeps it in OpenedURLs.</summary>
         public static void OpenURL(string url)
