@@ -80,6 +80,6 @@ public class StarsRateController : MonoBehaviour {
     }
 
     public void OpenUrl() {
-        Application.OpenURL(andoidURL);
+        Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? iosURL : andoidURL);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (Application, SystemLanguage) — not the real thing; see README.md.
+// Stand-in for the Unity engine (Application, SystemLanguage, RuntimePlatform) — not the real thing; see README.md.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +13,8 @@ namespace UnityEngine
         Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
         ChineseTraditional, Unknown
     }
+
+    public enum RuntimePlatform { Android, IPhonePlayer }
 
     /// <summary>
     /// Settings from the environment (UNITY_PERSISTENT_DATA_PATH, UNITY_APP_VERSION,
@@ -30,6 +32,9 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage { get; set; } =
             Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE"), true, out SystemLanguage language) ? language : SystemLanguage.English;
+
+        /// <summary>The device the game runs on (Android unless the host or a test sets it).</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
         /// <summary>Prints the URL ("[url] ...") and keeps it in OpenedURLs.</summary>
         public static void OpenURL(string url)
