@@ -152,10 +152,10 @@ public class AudioPlayer : MonoBehaviour
 							loopSoundSource.Play();
 						}
 					}
-					else
+					else if (!loopObjectsList.ContainsKey(postfix))
 					{
 						// A non-empty postfix gives the loop its own child AudioSource; a postfix
-						// already in the list makes Add throw.
+						// already looping is kept, not replaced.
 						CreateLoopObject(clip, postfix);
 					}
 				}

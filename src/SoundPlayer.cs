@@ -117,7 +117,7 @@ public class SoundPlayer : MonoBehaviour {
                             loopSoundSource.loop = true;
                             loopSoundSource.Play();
                         }
-                    } else {
+                    } else if(!loopObjectsList.ContainsKey(postfix)) {
                         CreateLoopObject(clip, postfix);
                     }
                 } else {
@@ -145,7 +145,7 @@ public class SoundPlayer : MonoBehaviour {
         src.loop = true;
         src.Play();
 
-        // SortedList.Add throws if this postfix is already looping, so stop it first.
+        // PlayLoopSound keeps a postfix that is already looping, so each postfix is added once.
         loopObjectsList.Add(postfix, obj);
     }
 
