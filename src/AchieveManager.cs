@@ -81,7 +81,7 @@ public class AchieveManager : MonoBehaviour
 
 	// Daily Achievements
 	[Header("Daily Achievements")]
-	static int countDailyAchieves;
+	public int countDailyAchieves;
 	public List<AchieveInfo> curDailyAchieveInfos;
 	public Achieve[] achieves_Daily;
 	// All daily Achievements
