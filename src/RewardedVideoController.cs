@@ -85,7 +85,7 @@ public class RewardedVideoController : MonoBehaviour
     public delegate void RVLoadedEvent();
     public static event RVLoadedEvent OnRewardedVideoControllerLoad;
 
-    void OnDisable()
+    void OnDestroy()
     {
         AdMob.OnRewardedVideoShown -= CloseRewardDialog;
         AdMob.OnRewardedVideoShown -= CloseSimpleLockDialog;
@@ -304,11 +304,14 @@ public class RewardedVideoController : MonoBehaviour
             }
 
             if (!dontUseMultipliers)
-                if (item.itemIndex != 1 && multiplierLabel && item.itemIndex - 1 > 0 && item.itemIndex - 1 < itemsRewardMultiplier.Length)
-                {
-                    multiplierLabel.text = itemsRewardMultiplier[item.itemIndex - 1].ToString();
-                    multiplierLabel.transform.parent.gameObject.SetActive(true);
-                }
+                if (item.itemIndex != 1 && multiplierLabel)
+                    foreach (ListOfList list in lockItems)
+                        foreach (ListItem listItem in list.listItems)
+                            if (listItem.lockItem == item)
+                            {
+                                multiplierLabel.text = listItem.multiplier.ToString();
+                                multiplierLabel.transform.parent.gameObject.SetActive(true);
+                            }
         }
     }
 

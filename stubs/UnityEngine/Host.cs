@@ -228,6 +228,7 @@ namespace UnityEngine
                 b.onEnableCalled = false;
                 Call(b, "OnDisable");
             }
+            if (b.awoken) Call(b, "OnDestroy");
             b.StopCoroutines();
         }
 
