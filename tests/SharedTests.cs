@@ -114,6 +114,21 @@ namespace Tests
         }
 
         [Fact]
+        public void HighRating_OnIPhone_OpensTheIOSStore()
+        {
+            Game.Load("Menu");
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            try
+            {
+                Game.Do("send RateButton OnClick");
+                Game.Do("send Star_5 OnClick");
+                Game.Seconds(2);
+                Assert.Equal(new[] { Game.Get<StarsRateController>("StarsRateController").iosURL }, Application.OpenedURLs);
+            }
+            finally { Application.platform = RuntimePlatform.Android; }
+        }
+
+        [Fact]
         public void Job5_FlagWindow_OpenedOnce_Closed_Destroyed()
         {
             Game.Load("Menu");
@@ -302,6 +317,21 @@ namespace Tests
         }
 
         [Fact]
+        public void DailyAchievements_CountSetOnTheManager_RolledFromPoolAndShown()
+        {
+            Game.Load("Menu");
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Menu"); // built again, before its Start
+            AchieveManager am = AchieveManager.Instance;
+            am.countDailyAchieves = 1;
+            am.allDailyAchieveInfos.Add(new AchieveManager.AchieveInfo { typeAchive = AchieveManager.TypeAchive.reserved_6, levels = new float[] { 3 }, rewards = new[] { 50 } });
+            Game.Frames(1);
+            Assert.Single(am.achieves_Daily);
+            Assert.Equal(AchieveManager.TypeAchive.reserved_6, am.achieves_Daily[0].type);
+            Assert.Same(Game.Find("AchievesGrid").transform, am.achieves_Daily[0].transform.parent);
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void TimeCounter_ReportsInBatchesOfSaveTime()
         {
             Game.Load("Menu");
@@ -385,6 +415,18 @@ namespace Tests
             Try(player, "LoopWithPostfix_Rain");
             Try(player, "Volume_0.5");
             Assert.Equal(0.5f, Game.Get<AudioSource>("LoopSoundObject_Rain").volume);
+        }
+
+        [Fact]
+        public void AudioPlayer_NamedLoopStartedTwice_StopsForGood()
+        {
+            Game.Load("Menu");
+            Try("AudioPlayer", "LoopWithPostfix_Rain");
+            Try("AudioPlayer", "LoopWithPostfix_Rain");
+            Try("AudioPlayer", "StopLoopWithPostfix_Rain");
+            Game.Frames(1);
+            Assert.True(Gone("LoopSoundObject_Rain"));
+            AssertNoExceptions();
         }
 
         [Fact]
