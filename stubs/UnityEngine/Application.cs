@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (Application, SystemLanguage) — not the real thing; see README.md.
+// Stand-in for the Unity engine (Application, SystemLanguage, RuntimePlatform) — not the real thing; see README.md.
 using System;
 using System.Collections.Generic;
 using System.IO;
