@@ -615,5 +615,23 @@ namespace Tests
             Accept();
             Assert.Equal(("1", ""), (Text("PicturesLeftLabel"), Text("RankLabel")));
         }
+
+        // Gallery, photo and progress finds
+        [Fact]
+        public void TwoDoneCapturesInOneSecondAreBothSaved()
+        {
+            Game.Load("TortaVo");
+            Game.Do("send GalleryCell0 OnClick");
+            string[] before = Directory.GetFiles("/mnt/sdcard/Pictures");
+            while (DateTime.Now.Millisecond > 500) System.Threading.Thread.Sleep(10);
+            Game.Do("send SaveDonePictureButton OnClick");
+            Game.Frames(2);
+            Game.Do("send SaveDonePictureButton OnClick");
+            Game.Frames(2);
+            string[] made = Directory.GetFiles("/mnt/sdcard/Pictures").Except(before).ToArray();
+            foreach (string f in made) File.Delete(f);
+            Assert.Equal(2, made.Length);
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }

@@ -153,9 +153,15 @@ namespace TortaVo
 			screenTexture.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
 			screenTexture.Apply();
 			byte[] dataToSave = screenTexture.EncodeToPNG();
-			// Names only go down to the second, so two saves in the same second get the same name,
-			// and File.Move throws if the target already exists.
-			string fileName = productName + "_" + DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".png";
+			Destroy(screenTexture);
+			// Names only go down to the second, so a later save in the same second gets a number,
+			// as File.Move throws if the target already exists.
+			string stamp = productName + "_" + DateTime.Now.ToString("yyyy-MM-dd-HHmmss");
+			string fileName = stamp + ".png";
+			for (int n = 2; File.Exists(pathStart + "/" + fileName); n++)
+			{
+				fileName = stamp + "_" + n + ".png";
+			}
 
 			string path = Application.persistentDataPath;
 			string writeDestination = path + "/" + fileName;

@@ -44,6 +44,7 @@ namespace TortaVo
             screenTexture.Apply();
 
             var dataToSave = screenTexture.EncodeToPNG();       
+            Destroy(screenTexture);
             // A timestamp to the second keeps file names unique between captures, since only one
             // capture can run at a time.
             var fileName = productName + "_" + System.DateTime.Now.ToString("yyyy-MM-dd-HHmmss")+ ".png";
