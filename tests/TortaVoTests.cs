@@ -633,5 +633,26 @@ namespace Tests
             Assert.Equal(2, made.Length);
             Assert.Empty(Host.Exceptions);
         }
+        [Fact]
+        public void FirstSavesCountDownTheEmptySlots()
+        {
+            Start();
+            Game.Load("TortaVo", true);
+            Take(4, slot: 1);
+            Accept();
+            Assert.Equal(4, Int("SequinSaveEmpty"));
+        }
+        [Fact]
+        public void DeletingASlotLoadedFinishedShowsItEmpty()
+        {
+            Start();
+            PaintAll();
+            Back();
+            Game.Load("TortaVo", true);
+            Game.Do("send GalleryCell0Delete OnClick");
+            Game.Frames(1);
+            Assert.True(Active("GalleryCell0Preview") && !Active("GalleryCell0Image"));
+            Assert.True(Cell(0).ImagePreview.sprite2D.texture != null);
+        }
     }
 }

@@ -37,6 +37,8 @@ namespace TortaVo
             // Both parameter sets must be fetched before _loadGallery, which reads cellsToDraw and
             // paintedCounter per slot.
             _sizeParameters = GameManager.instance.GetGallerySizeParametersFromLoad();
+            // No count is saved before the first save, and with no saves every slot is empty.
+            _emptyCount = GameManager.instance.GetIndexList().Count == 0 ? StartEmptyCellsCount : _sizeParameters.emptyCount;
             _parameters = GameManager.instance.GetGalleryParameters();
 
             _loadGallery();
@@ -65,8 +67,6 @@ namespace TortaVo
             for (int i = 0; i < GalleryItems.Count; i++)
             {
                 SequinGalleryCell cell = GalleryItems[i].GetComponent<SequinGalleryCell>();
-                // Loaded for every slot, saved or not; a slot with no file gets null.
-                Sprite sprite = _loadPreview(i);
 
                 if (list.Contains(i))
                 {
@@ -81,7 +81,8 @@ namespace TortaVo
                         cell.ProgressLabel.text = Mathf.FloorToInt((_parameters.paintedCounter[i] * 100f) / _parameters.cellsToDraw[i]).ToString() + "%";
                         cell.state = GalleryStates.WithSaveNotFinished;
                         cell.ProgressLabel.gameObject.SetActive(true);
-                        cell.ImagePreview.sprite2D = sprite;
+                        // Loaded for unfinished slots only; a slot with no file gets null.
+                        cell.ImagePreview.sprite2D = _loadPreview(i);
                     }
                     else
                     {
@@ -153,10 +154,10 @@ namespace TortaVo
                     }
                     else
                     {
-                        if (CurrentCell.ImagePreview.sprite2D != null)
+                        if (CurrentCell.ImagePreview.sprite2D != null && CurrentCell.ImagePreview.sprite2D != NotFinishedSprite)
                         {
                             // Frees the old preview texture before it is replaced, since each load
-                            // creates a new one.
+                            // creates a new one; the shared fallback sprite is kept.
                             Destroy(CurrentCell.ImagePreview.sprite2D.texture);
                         }
                     }
@@ -252,8 +253,8 @@ namespace TortaVo
                 }
                 byte[] TexturePNG = tex.EncodeToPNG();
                 File.WriteAllBytes(Application.persistentDataPath + "/PreviewImages/" + CurrentCell.index.ToString() + ".png", TexturePNG);
-                Destroy(tex);
             }
+            Destroy(tex);
         }
 
         private void _setCurrentCell(SequinGalleryCell cell)
@@ -279,9 +280,15 @@ namespace TortaVo
             SequinGalleryCell cell = GalleryItems[index].GetComponent<SequinGalleryCell>();
             cell.state = GalleryStates.Empty;
             cell.DeleteButton.SetActive(false);
-            // Assumes the slot shows a sprite; an empty slot with no sprite would throw here.
-            Destroy(cell.ImagePreview.sprite2D.texture);
+            // Only a loaded preview owns its texture; a slot loaded as finished still shows the
+            // scene's empty sprite, and the shared sprites are kept.
+            if (cell.ImagePreview.sprite2D != null && cell.ImagePreview.sprite2D != EmptyCellSprite && cell.ImagePreview.sprite2D != NotFinishedSprite)
+            {
+                Destroy(cell.ImagePreview.sprite2D.texture);
+            }
             cell.ImagePreview.sprite2D = EmptyCellSprite;
+            cell.ImagePreview.gameObject.SetActive(true);
+            cell.realImageSprite.SetActive(false);
             cell.ProgressLabel.gameObject.SetActive(false);
             _deletePreviewFile(index);
             _emptyCount++;
