@@ -633,6 +633,7 @@ namespace Tests
             Assert.Equal(2, made.Length);
             Assert.Empty(Host.Exceptions);
         }
+
         [Fact]
         public void FirstSavesCountDownTheEmptySlots()
         {
@@ -642,6 +643,17 @@ namespace Tests
             Accept();
             Assert.Equal(4, Int("SequinSaveEmpty"));
         }
+
+        [Fact]
+        public void PicturesLeftReportedOnceAtStart()
+        {
+            var left = new System.Collections.Generic.List<int>();
+            GameManager.GameProgressAction record = left.Add;
+            GameManager.OnProgressUpdated += record;
+            try { Game.Load("TortaVo"); } finally { GameManager.OnProgressUpdated -= record; }
+            Assert.Equal(new[] { 1 }, left);
+        }
+
         [Fact]
         public void DeletingASlotLoadedFinishedShowsItEmpty()
         {

@@ -321,9 +321,11 @@ namespace TortaVo
                         }
                         break;
                     }
-                    // Runs for each threshold not yet reached, and with no null check, unlike the
-                    // calls above.
-                    OnProgressUpdated(SizeEdges[0] - ProgressData.PicturesCreated);
+                    // Below the first threshold, the pictures left until it are reported once.
+                    if (i == 0 && OnProgressUpdated != null)
+                    {
+                        OnProgressUpdated(SizeEdges[0] - ProgressData.PicturesCreated);
+                    }
                 }
                 SetGameProgressData(ProgressData);
             }
