@@ -48,10 +48,9 @@ namespace TortaVo
                     }
                 }
             }
-            else
+            else if (!HintSprite.activeSelf)
             {
-                // Hiding the hint or running out resets the timer, so the next showing plays the
-                // sound again.
+                // Hiding the hint resets the timer, so the next showing plays the sound again.
                 _timer = HintLifetime;
             }
         }

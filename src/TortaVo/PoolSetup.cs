@@ -14,7 +14,8 @@ namespace TortaVo
         {
             for (int i = 0; i < pools.Length; i++)
             {
-                pools[i].name = pools[i].prefab.name;
+                if (pools[i].prefab != null)
+                    pools[i].name = pools[i].prefab.name;
             }
         }
 
