@@ -615,5 +615,56 @@ namespace Tests
             Accept();
             Assert.Equal(("1", ""), (Text("PicturesLeftLabel"), Text("RankLabel")));
         }
+
+        // Gallery, photo and progress finds
+        [Fact]
+        public void TwoDoneCapturesInOneSecondAreBothSaved()
+        {
+            Game.Load("TortaVo");
+            Game.Do("send GalleryCell0 OnClick");
+            string[] before = Directory.GetFiles("/mnt/sdcard/Pictures");
+            while (DateTime.Now.Millisecond > 500) System.Threading.Thread.Sleep(10);
+            Game.Do("send SaveDonePictureButton OnClick");
+            Game.Frames(2);
+            Game.Do("send SaveDonePictureButton OnClick");
+            Game.Frames(2);
+            string[] made = Directory.GetFiles("/mnt/sdcard/Pictures").Except(before).ToArray();
+            foreach (string f in made) File.Delete(f);
+            Assert.Equal(2, made.Length);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void FirstSavesCountDownTheEmptySlots()
+        {
+            Start();
+            Game.Load("TortaVo", true);
+            Take(4, slot: 1);
+            Accept();
+            Assert.Equal(4, Int("SequinSaveEmpty"));
+        }
+
+        [Fact]
+        public void PicturesLeftReportedOnceAtStart()
+        {
+            var left = new System.Collections.Generic.List<int>();
+            GameManager.GameProgressAction record = left.Add;
+            GameManager.OnProgressUpdated += record;
+            try { Game.Load("TortaVo"); } finally { GameManager.OnProgressUpdated -= record; }
+            Assert.Equal(new[] { 1 }, left);
+        }
+
+        [Fact]
+        public void DeletingASlotLoadedFinishedShowsItEmpty()
+        {
+            Start();
+            PaintAll();
+            Back();
+            Game.Load("TortaVo", true);
+            Game.Do("send GalleryCell0Delete OnClick");
+            Game.Frames(1);
+            Assert.True(Active("GalleryCell0Preview") && !Active("GalleryCell0Image"));
+            Assert.True(Cell(0).ImagePreview.sprite2D.texture != null);
+        }
     }
 }
