@@ -615,5 +615,15 @@ namespace Tests
             Accept();
             Assert.Equal(("1", ""), (Text("PicturesLeftLabel"), Text("RankLabel")));
         }
+
+        // Importer finds
+        [Fact]
+        public void SheetReachesHalfABlockPastTheStrips()
+        {
+            Game.Load("TortaVo");
+            Take();
+            float strip = Strips()[0].GetComponent<SpriteRenderer>().size.x;
+            Assert.Equal(Importer.FixedBlockWidth / 200f, Game.Get<SpriteRenderer>("Sheet").size.x - strip, 4);
+        }
     }
 }

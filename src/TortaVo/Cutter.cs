@@ -48,8 +48,9 @@ namespace TortaVo
 				fixedWidth = fixedWidth - fixedBlockWidth;
 			}
 
-			// This happens in both modes, so the block width used later divides by one fewer block
-			// even when sequin is false.
+			// The block width used later divides by the blocks a strip holds, one fewer in sequin
+			// mode.
+			if (sequin)
 			BlockCountX--;
 			HorizontalSprites = new SpriteRenderer[BlockCountY];
 			emptyTexture = new Texture2D(fixedWidth, fixedBlockHeight);
@@ -269,8 +270,8 @@ namespace TortaVo
 			else
 			{
 				grid.GetComponent<SpriteRenderer>().size =
-					new Vector3(_coordSpriteWidth / BlockCountX / 2*10,
-						_coordSpriteHeight * BlockCountY - _coordSpriteHeight*2*10);
+					new Vector3(_coordSpriteWidth * 40,
+						_coordSpriteHeight * BlockCountY * 40);
 			}
 
 			grid.transform.position = _topLeftPoint;
