@@ -625,5 +625,16 @@ namespace Tests
             float strip = Strips()[0].GetComponent<SpriteRenderer>().size.x;
             Assert.Equal(Importer.FixedBlockWidth / 200f, Game.Get<SpriteRenderer>("Sheet").size.x - strip, 4);
         }
+
+        [Fact]
+        public void TransparentPixelsLikeOpaqueOnesStayEmpty()
+        {
+            Game.Load("TortaVo");
+            Texture2D image = new Texture2D(4, 4);
+            image.SetPixels(Enumerable.Range(0, 16).Select(i => i < 4 ? Color.black : i < 8 ? Color.white : new Color(0f, 0f, 0f, 0f)).ToArray());
+            BlockInfo[][] matrix = new PictureParser().Parse(image, 1, 1, 2, false, false, 4, 4, 0.025f, false);
+            Assert.All(matrix[3], b => Assert.Equal(-1, b.colorID));
+            Assert.Equal(8, Manager.CellsToDraw);
+        }
     }
 }

@@ -69,9 +69,12 @@ namespace TortaVo
 
                 for (int i = 0; i < pixels.Length; i++)
                 {                    
+                    // A transparent pixel stays an empty block, and an opaque one never takes a
+                    // transparent colour, since the distance ignores alpha.
+                    if (pixels[i].a == 0) continue;
                     for (int j = 0; j < fixedColors.Length; j++)
                     {
-                        if (GetDistance(pixels[i], fixedColors[j]) < GetDistance(pixels[i], colorToMatch))
+                        if (fixedColors[j].a != 0 && (colorToMatch.a == 0 || GetDistance(pixels[i], fixedColors[j]) < GetDistance(pixels[i], colorToMatch)))
                         {
                             colorToMatch = fixedColors[j];
                             colorIndex = j;
