@@ -636,5 +636,16 @@ namespace Tests
             Assert.All(matrix[3], b => Assert.Equal(-1, b.colorID));
             Assert.Equal(8, Manager.CellsToDraw);
         }
+
+        [Fact]
+        public void BackWhileASavedPictureLoadsReturnsToTheGallery()
+        {
+            Start();
+            Back();
+            Game.Do("send GalleryCell0 OnClick");
+            Game.Do("send GameBackButton OnClick");
+            Assert.True(Active("GalleryWindow") && !Active("LoadingWindow"));
+            Assert.Null(Game.Get<SequinGalleryController>("SequinGallery").CurrentCell);
+        }
     }
 }

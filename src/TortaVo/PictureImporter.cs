@@ -832,8 +832,9 @@ namespace TortaVo
                 for ( int i = 0; i < _spriteObjects.Length; i++ )
                 {
                     // Sprite textures are created per picture and are destroyed explicitly before
-                    // the objects go back to the pool, since pooling alone does not free them.
-                    if ( _spriteObjects[i].GetComponent<SpriteRenderer>().sprite.texture != null )
+                    // the objects go back to the pool, since pooling alone does not free them. A strip
+                    // that a load still under way has not cut yet has no sprite.
+                    if ( _spriteObjects[i].GetComponent<SpriteRenderer>().sprite != null && _spriteObjects[i].GetComponent<SpriteRenderer>().sprite.texture != null )
                         Destroy( _spriteObjects[i].GetComponent<SpriteRenderer>().sprite.texture );
                     _spriteObjects[i].GetComponent<SpriteRenderer>().sprite = null;
                     _spriteObjects[i].GetComponent<PoolableObject>().ReturnToPool();
