@@ -255,8 +255,7 @@ namespace TortaVo
             if (OnHintReset != null)
                 OnHintReset();
 
-            // The subscriptions are paired with OnDisable. PaletteSprite.ChangeDragState is the
-            // exception: it is added here and never removed, so every enable adds another handler.
+            // The subscriptions are paired with OnDisable.
             CameraController.OnSizeEdgePassed += new CameraController.ShowText(this.EnableLabels);
             SpriteCell.OnColorFinished += new SpriteCell.FinishedColorAction(_disableFinishedPaletteColorByID);
             TortaVo.PaletteController.OnCurrentColorChange += new PaletteController.ChangeColor(this.HighlightColor);
@@ -274,6 +273,7 @@ namespace TortaVo
             TortaVo.PaletteController.OnCurrentColorChange -= new PaletteController.ChangeColor(this.HighlightColor);
             UIController.OnGameHintModeOn -= new UIController.HintAction(_setStateToHint);
             UIController.OnVolumeChange -= _setVolume;
+            PaletteSprite.ChangeDragState -= SetDrag;
         }
         /// <summary>
         /// Import image IEnumerator
@@ -360,9 +360,9 @@ namespace TortaVo
             #endregion
 
             remainingLoad = 1f - GameManager.instance.ProgressBarValue;
-            // aaa is one tenth of the row count, so progress is reported and a frame yielded about
-            // ten times. With 45 rows, aaa = 4 and this happens at rows 4, 8, 12 and so on. With
-            // fewer than 10 rows aaa is 0 and the yield happens on every row.
+            // aaa is one tenth of the row count, so progress is reported and a frame yielded at most
+            // ten times. With 45 rows, aaa = 4 and this happens at rows 4, 8, 12 and so on to 40.
+            // With fewer than 10 rows aaa is 0 and the yield happens on every row.
             int aaa = _sprites.Length / 10;
             int counter=1;
 
@@ -375,7 +375,7 @@ namespace TortaVo
                     // Row i of _sprites paints matrix row Length-1-i, because the sprites and the
                     // matrix rows run in opposite vertical order.
                     _sprites[i].GetComponent<SpriteCell>().PaintSprite(_parser, FixedBlockWidth, Mask, ref _parser.PictureInfoMatrix[_sprites.Length - 1 - i], Paint, BlockCountX);
-                    if (i >= aaa * counter)
+                    if (i >= aaa * counter && counter <= 10)
                     {
                         if (OnLoadPart != null)
                             OnLoadPart(remainingLoad / 10f);
@@ -389,7 +389,7 @@ namespace TortaVo
                 for (int i = 0; i < _sprites.Length; i++)
                 {
                     _sprites[i].GetComponent<SpriteCell>().PaintSpriteOnSettings(FixedBlockWidth, Mask, _parser.PictureInfoMatrix[_sprites.Length - 1 - i], _parser, BlockCountX);
-                    if (i >= aaa * counter)
+                    if (i >= aaa * counter && counter <= 10)
                     {
                         if (OnLoadPart != null)
                             OnLoadPart(remainingLoad / 10f);
@@ -525,7 +525,7 @@ namespace TortaVo
                 {
 
                     _sprites[i].GetComponent<SpriteCell>().PaintLoadedSprite(_parser, FixedBlockWidth, Mask, ref _parser.PictureInfoMatrix[_sprites.Length - 1 - i], Paint, BlockCountX);
-                    if (i >= aaa * counter)
+                    if (i >= aaa * counter && counter <= 10)
                     {
                         if (OnLoadPart != null)
                             OnLoadPart(remainingLoad / 10f);
@@ -699,7 +699,7 @@ namespace TortaVo
                         textMesh.text = string.Empty;
                 }
 
-                if (i >= aaa*counter)
+                if (i >= aaa*counter && counter <= 10)
                 {
                     if (OnLoadPart != null)
                         OnLoadPart(step);
@@ -1139,6 +1139,8 @@ namespace TortaVo
                     _hold = false;
                     if ( OnHold != null )
                         OnHold( _hold );
+                    // A new hold can report a wrong color again.
+                    _lastCheckObject = null;
                 }
                 // A tap is a single-finger touch released within _oneTouchTime (0.15 s). The click
                 // fires on the frame after release, using the rays cached while the finger was
@@ -1195,18 +1197,19 @@ namespace TortaVo
                     _lastCheckObject = null;
                 }
 
-                // The branch is entered on a mouse button as well, but it reads Input.GetTouch(0),
-                // which needs an actual touch.
+                // The branch is entered on a mouse button as well; with no touch (desktop, editor)
+                // the mouse position stands for touch 0.
                 if ( Input.GetMouseButton( 0 ) || Input.touchCount == 1 )
                 {
+                    Vector3 touchPosition = Input.touchCount > 0 ? (Vector3)Input.GetTouch( 0 ).position : Input.mousePosition;
                     _lastTouchTime += Time.deltaTime;
                     _lastTouchCount = 1;
-                    _lastRay = Camera.main.ScreenPointToRay( Input.GetTouch( 0 ).position );
-                    _lastUIRay = UICamera.currentCamera.ScreenPointToRay( Input.GetTouch( 0 ).position );
+                    _lastRay = Camera.main.ScreenPointToRay( touchPosition );
+                    _lastUIRay = UICamera.currentCamera.ScreenPointToRay( touchPosition );
                     // Vector3.zero marks "no position recorded yet", so the first touch frame
                     // seeds the anchor that the hold test and the drag sweep measure from.
                     if ( _lastTouchPosition == Vector3.zero )
-                        _lastTouchPosition = Input.GetTouch( 0 ).position;
+                        _lastTouchPosition = touchPosition;
                 }
                 else
                 {
@@ -1238,8 +1241,8 @@ namespace TortaVo
                         // resume the hint where it stopped; a value of 0 means no hint is active.
                         _hintTimer += Time.deltaTime;
                         GameManager.instance.SetHintTime(_hintTimer);
-                        // The countdown shown uses 120, but the hint actually ends at HintLength.
-                        HintTimeLabel.text = Mathf.FloorToInt(120 - _hintTimer).ToString();
+                        // The countdown shown is the time left until the hint ends at HintLength.
+                        HintTimeLabel.text = Mathf.FloorToInt(HintLength - _hintTimer).ToString();
                         // On expiry _lastHintColorIndex is set back to the -2 sentinel. This
                         // happens after CancelHighlight has started and has already read the old
                         // index on its first synchronous step, so the highlighted cells are still
