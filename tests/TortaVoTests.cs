@@ -666,5 +666,37 @@ namespace Tests
             Assert.True(Active("GalleryCell0Preview") && !Active("GalleryCell0Image"));
             Assert.True(Cell(0).ImagePreview.sprite2D.texture != null);
         }
+
+        // Importer finds
+        [Fact]
+        public void SheetReachesHalfABlockPastTheStrips()
+        {
+            Game.Load("TortaVo");
+            Take();
+            float strip = Strips()[0].GetComponent<SpriteRenderer>().size.x;
+            Assert.Equal(Importer.FixedBlockWidth / 200f, Game.Get<SpriteRenderer>("Sheet").size.x - strip, 4);
+        }
+
+        [Fact]
+        public void TransparentPixelsLikeOpaqueOnesStayEmpty()
+        {
+            Game.Load("TortaVo");
+            Texture2D image = new Texture2D(4, 4);
+            image.SetPixels(Enumerable.Range(0, 16).Select(i => i < 4 ? Color.black : i < 8 ? Color.white : new Color(0f, 0f, 0f, 0f)).ToArray());
+            BlockInfo[][] matrix = new PictureParser().Parse(image, 1, 1, 2, false, false, 4, 4, 0.025f, false);
+            Assert.All(matrix[3], b => Assert.Equal(-1, b.colorID));
+            Assert.Equal(8, Manager.CellsToDraw);
+        }
+
+        [Fact]
+        public void BackWhileASavedPictureLoadsReturnsToTheGallery()
+        {
+            Start();
+            Back();
+            Game.Do("send GalleryCell0 OnClick");
+            Game.Do("send GameBackButton OnClick");
+            Assert.True(Active("GalleryWindow") && !Active("LoadingWindow"));
+            Assert.Null(Game.Get<SequinGalleryController>("SequinGallery").CurrentCell);
+        }
     }
 }
