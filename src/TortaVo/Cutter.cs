@@ -51,7 +51,7 @@ namespace TortaVo
 			// The block width used later divides by the blocks a strip holds, one fewer in sequin
 			// mode.
 			if (sequin)
-			BlockCountX--;
+				BlockCountX--;
 			HorizontalSprites = new SpriteRenderer[BlockCountY];
 			emptyTexture = new Texture2D(fixedWidth, fixedBlockHeight);
 			var fillPixel = emptyTexture.GetPixels();
