@@ -97,14 +97,12 @@ public class Achieve : MonoBehaviour
 
     public string TimeParser(float val)
     {
-        string text = string.Empty;
         // Seconds split into h:mm:ss, e.g. 3725 gives "1:02:05"; fractions are dropped and hours
         // do not wrap at 24.
-        int num = (int)val % 60;
-        int num2 = (int)val / 60 % 60;
-        int num3 = (int)val / 3600;
-        text = num3 + ":" + num2.ToString("00") + ":" + num.ToString("00");
-        return text;
+        int seconds = (int)val % 60;
+        int minutes = (int)val / 60 % 60;
+        int hours = (int)val / 3600;
+        return hours + ":" + minutes.ToString("00") + ":" + seconds.ToString("00");
     }
 
     public void UpdateUI()
@@ -123,7 +121,7 @@ public class Achieve : MonoBehaviour
                 this.isCanGet = true;
             }
             // Progress toward the current tier, e.g. level 30 of goal 120 gives 0.25.
-            statusFill.fillAmount = this.level / (float)this.levels[rewardNum];
+            statusFill.fillAmount = this.level / this.levels[rewardNum];
             
             this.label.text = achieveName + ": " + this.level.ToString("0") + "/" + this.levels[rewardNum].ToString("0");
             if (this.type == AchieveManager.TypeAchive.TimeInGame)
