@@ -38,7 +38,7 @@ namespace MegaDraw
             int tx;
             int ty;
             Color[] pixels;
-            Color tempColor;
+            Color pixelColor;
             for (int i = 0; i < 1024; i++)
             {
                 // Tile index runs row by row: i = 33 gives tx = 1, ty = 1.
@@ -50,16 +50,16 @@ namespace MegaDraw
                 pixels = tex.GetPixels(tx * 64, (32 - ty - 1) * 64, 64, 64);
                 for (int x = 0; x < 64 * 64; x++)
                 {
-                    tempColor = pixels[x];
-                    if (tempDict.ContainsKey(tempColor))
+                    pixelColor = pixels[x];
+                    if (tempDict.ContainsKey(pixelColor))
                     {
                         // Counts are stored negated so that the ascending sorted dictionary puts
                         // the most frequent colour first.
-                        tempDict[tempColor]--;
+                        tempDict[pixelColor]--;
                     }
                     else
                     {
-                        tempDict.Add(tempColor, -1);
+                        tempDict.Add(pixelColor, -1);
                     }
                 }
             }
@@ -88,11 +88,11 @@ namespace MegaDraw
                 pixels = tex.GetPixels(tx * 64, (32 - ty - 1) * 64, 64, 64);
                 for (int x = 0; x < 64 * 64; x++)
                 {
-                    tempColor = pixels[x];
+                    pixelColor = pixels[x];
                     // Every colour was added to the palette above, so FindIndex finds each pixel's
                     // colour.
                     images[targetImage].spritesColors[i].colors[x] =
-                        images[targetImage].palette.FindIndex(clr => clr == tempColor);
+                        images[targetImage].palette.FindIndex(clr => clr == pixelColor);
                 }
             }
             Debug.Log("END!!");

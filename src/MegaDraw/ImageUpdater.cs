@@ -193,11 +193,11 @@ namespace MegaDraw
 
                 // Response is "MM/dd/yyyy HH:mm:ss|" followed by 1028-character blocks; with no
                 // '|' Substring throws.
-                int tempIndex = serverResponse.IndexOf('|');
-                string firstStr = serverResponse.Substring(0, tempIndex);
-                serverResponse = serverResponse.Substring(tempIndex + 1);
+                int separatorIndex = serverResponse.IndexOf('|');
+                string dateStr = serverResponse.Substring(0, separatorIndex);
+                serverResponse = serverResponse.Substring(separatorIndex + 1);
 
-                lastDateTimeFromServer = DateTime.ParseExact(firstStr,
+                lastDateTimeFromServer = DateTime.ParseExact(dateStr,
                                                 "MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
                 // A length that is not a multiple of 1028 is only logged, and the trailing partial
@@ -276,8 +276,8 @@ namespace MegaDraw
 
         public int[] GetNearestSpritesIndexes(int _centerSprite)
         {
-            Vector2 tempInt;
-            int tempIndex;
+            Vector2 offset;
+            int spriteIndex;
             List<int> tempList = new List<int>();
 
             // The full view and image selection request all 1024 tiles; otherwise the 3x3 block
@@ -296,13 +296,13 @@ namespace MegaDraw
                 {
                     for (int y = -1; y <= 1; y++)
                     {
-                        tempInt.x = x;
-                        tempInt.y = y;
+                        offset.x = x;
+                        offset.y = y;
 
-                        tempIndex = GetSpriteIndex(_centerSprite, tempInt);
-                        if (tempIndex != -1)
+                        spriteIndex = GetSpriteIndex(_centerSprite, offset);
+                        if (spriteIndex != -1)
                         {
-                            tempList.Add(tempIndex);
+                            tempList.Add(spriteIndex);
                         }
                     }
                 }
@@ -327,11 +327,11 @@ namespace MegaDraw
 
         int GetSpriteIndex(int center, Vector2 dir)
         {
-            Vector2 tempInt = this.SpriteIndexToVec2(center) + dir;
-            if (tempInt.x >= 0 && tempInt.x <= 31 &&
-               tempInt.y >= 0 && tempInt.y <= 31)
+            Vector2 position = this.SpriteIndexToVec2(center) + dir;
+            if (position.x >= 0 && position.x <= 31 &&
+               position.y >= 0 && position.y <= 31)
             {
-                return this.Vec2ToSpriteIndex(tempInt);
+                return this.Vec2ToSpriteIndex(position);
             }
             else
             {
@@ -343,13 +343,13 @@ namespace MegaDraw
         /// Joins each tile's last update string with '|'; an empty array makes the length -1 and
         /// throws.
         /// </summary>
-        public string GetTimes(int[] ints)
+        public string GetTimes(int[] spriteIndexes)
         {
-            string[] strings = new string[ints.Length * 2 - 1];
-            for (int i = 0; i < ints.Length; i++)
+            string[] strings = new string[spriteIndexes.Length * 2 - 1];
+            for (int i = 0; i < spriteIndexes.Length; i++)
             {
-                strings[i * 2] = mc.sprites[ints[i]].lastUpdateStr;
-                if (i != ints.Length - 1)
+                strings[i * 2] = mc.sprites[spriteIndexes[i]].lastUpdateStr;
+                if (i != spriteIndexes.Length - 1)
                     strings[i * 2 + 1] = "|";
             }
 
@@ -360,7 +360,7 @@ namespace MegaDraw
         /// Each index is padded to four digits: 7 becomes "0007", and [5, 40] becomes "00050040".
         /// The full view uses the prebuilt string instead.
         /// </summary>
-        public string ArrayIntToString(int[] ints)
+        public string ArrayIntToString(int[] spriteIndexes)
         {
             if(mc.cameraState == MainController_CameraState.ShowImage)
             {
@@ -369,16 +369,16 @@ namespace MegaDraw
 
             string str = string.Empty;
             int curCountDigits;
-            for (int i = 0; i < ints.Length; i++)
+            for (int i = 0; i < spriteIndexes.Length; i++)
             {
                 //0000 1000
-                curCountDigits = GetCountsOfDigits(ints[i]);
+                curCountDigits = GetCountsOfDigits(spriteIndexes[i]);
                 for (int p = 0; p < 4 - curCountDigits; p++)
                 {
                     str += "0";
                 }
 
-                str += ints[i];
+                str += spriteIndexes[i];
             }
             return str;
         }

@@ -31,7 +31,7 @@ namespace MegaDraw
         Vector2 sizeBorder;
 
         int tempInt;
-        Vector3 tempVec;
+        Vector3 labelPos;
 
         void Start()
         {
@@ -87,10 +87,10 @@ namespace MegaDraw
             isNeedUpdate = false;
         }
 
-        public void UpdateNumbers(int[] ints)
+        public void UpdateNumbers(int[] _spriteIndexes)
         {
             isNeedUpdate = true;
-            spriteIndexes = ints;
+            spriteIndexes = _spriteIndexes;
         }
 
         void SetNumbers(int _spriteIndex)
@@ -98,36 +98,36 @@ namespace MegaDraw
             // Half-width of the visible area plus a small margin. Only pixels within this square
             // around the camera get a label.
             sizeBorder.x = sizeBorder.y = mc.cam_sprites.orthographicSize + 0.01f;
-            Vector3 _myPos = mc.cam_sprites.transform.position;
-            _myPos.z = 0;
+            Vector3 _cameraPos = mc.cam_sprites.transform.position;
+            _cameraPos.z = 0;
 
             int[] _colors = mc.colorsController.images[mc.currentImage].spritesColors[_spriteIndex].colors;
             bool[] _isPaint = mc.colorsController.images[mc.currentImage].spritesColors[_spriteIndex].isPaint;
 
             // Each part has 64 by 64 = 4096 pixels, so a global key is part*4096 + pixel. For
             // example, part 2, pixel 130 gives key 8322.
-            int _big = _spriteIndex * 4096;
+            int _keyBase = _spriteIndex * 4096;
             // Pixels are 0.01 units apart, and -0.315 moves to the top-left pixel centre of the
             // 0.64-unit part.
             Vector3 _beginPos = mc.sprites[_spriteIndex].transform.position + new Vector3(-0.315f, 0.315f, 0);
 
             for (int i = 0; i < _colors.Length; i++)
             {
-                tempVec.x = _beginPos.x + i % 64 * 0.01f;
+                labelPos.x = _beginPos.x + i % 64 * 0.01f;
                 // Row 0 is placed at the bottom: i/64 = 0 lands 63 pixels below the top.
-                tempVec.y = _beginPos.y - (((64 - 1) - i / 64)) * 0.01f;
-                tempVec.z = 0;
+                labelPos.y = _beginPos.y - (((64 - 1) - i / 64)) * 0.01f;
+                labelPos.z = 0;
 
-                if (Mathf.Abs(tempVec.x - _myPos.x) >= sizeBorder.x)
+                if (Mathf.Abs(labelPos.x - _cameraPos.x) >= sizeBorder.x)
                 {
                     continue;
                 }
-                if (Mathf.Abs(tempVec.y - _myPos.y) >= sizeBorder.y)
+                if (Mathf.Abs(labelPos.y - _cameraPos.y) >= sizeBorder.y)
                 {
                     continue;
                 }
 
-                if (FindTextMeshIndex(_big + i) != -1)
+                if (FindTextMeshIndex(_keyBase + i) != -1)
                 {
                     continue;
                 }
@@ -139,9 +139,9 @@ namespace MegaDraw
 
                 // Colours are stored from 0 and shown from 1.
                 textMeshes[lastIndex].text = (_colors[i] + 1) + string.Empty;
-                textMeshes[lastIndex].transform.position = tempVec;
+                textMeshes[lastIndex].transform.position = labelPos;
 
-                indexes[lastIndex] = _big + i;
+                indexes[lastIndex] = _keyBase + i;
                 // Labels are reused in ring order. Once the pool is full the oldest label moves,
                 // so the visible count is capped at textMeshes.Length.
                 lastIndex++;
@@ -159,15 +159,15 @@ namespace MegaDraw
         /// </summary>
         public void OffCertainNumber(int _spriteIndex, int x, int y)
         {
-            int _index = FindTextMeshIndex((_spriteIndex * 4096) + (y * 64) + x);
+            int _textMeshIndex = FindTextMeshIndex((_spriteIndex * 4096) + (y * 64) + x);
 
-            if (_index != -1)
+            if (_textMeshIndex != -1)
             {
-                tempVec = textMeshes[_index].transform.position;
+                labelPos = textMeshes[_textMeshIndex].transform.position;
                 // Moved behind the camera instead of cleared. The key stays in indexes until the
                 // label is reused.
-                tempVec.z = -10;
-                textMeshes[_index].transform.position = tempVec;
+                labelPos.z = -10;
+                textMeshes[_textMeshIndex].transform.position = labelPos;
             }
         }
     }

@@ -172,9 +172,9 @@ namespace MegaDraw
 
             // The pool only grows. When fewer markers are needed this is negative and nothing is
             // created.
-            int _allCountPlayers = _neededPlayers - ppItems.Count;
+            int _countToCreate = _neededPlayers - ppItems.Count;
 
-            for (int i = 0; i < _allCountPlayers; i++)
+            for (int i = 0; i < _countToCreate; i++)
             {
                 GameObject pf = Instantiate(ppPrefab, transform);
                 ppItems.Add(pf.GetComponent<PixelPlayerItem>());
