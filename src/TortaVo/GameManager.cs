@@ -374,14 +374,12 @@ namespace TortaVo
 
         public UISettingsData GetSettingsData()
         {
-            UISettingsData data = _saveController.LoadUIData();
-            return data;
+            return _saveController.LoadUIData();
         }
 
         public GameProgressData GetGameProgressData()
         {
-            GameProgressData data = _saveController.LoadGameProgressData();
-            return data;
+            return _saveController.LoadGameProgressData();
         }
 
         public void SetGameProgressData(GameProgressData data)

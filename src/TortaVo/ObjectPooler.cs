@@ -11,11 +11,11 @@ namespace TortaVo
 
         private void AddObject(PoolableObject sample, Transform objects_parent) {
 
-            var tmp = GameObject.Instantiate(sample.gameObject) as GameObject;
-            tmp.name = sample.name;
-            tmp.transform.SetParent(objects_parent);
-            objects.Add(tmp.GetComponent<PoolableObject>());
-            tmp.SetActive(false);
+            var clone = GameObject.Instantiate(sample.gameObject);
+            clone.name = sample.name;
+            clone.transform.SetParent(objects_parent);
+            objects.Add(clone.GetComponent<PoolableObject>());
+            clone.SetActive(false);
         }
 
         public void Initialize(int count, PoolableObject sample, Transform objects_parent) {

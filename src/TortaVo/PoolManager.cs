@@ -14,7 +14,7 @@ namespace TortaVo
             public string name;
             public PoolableObject prefab;
             public int count;
-            public ObjectPooler ferula;
+            public ObjectPooler pooler;
         }
 
         private static PoolPart[] pools;
@@ -31,8 +31,8 @@ namespace TortaVo
             {
                if (pools[i].prefab != null)
                 {
-                    pools[i].ferula = new ObjectPooler();
-                    pools[i].ferula.Initialize(pools[i].count, pools[i].prefab, objectsParent.transform);
+                    pools[i].pooler = new ObjectPooler();
+                    pools[i].pooler.Initialize(pools[i].count, pools[i].prefab, objectsParent.transform);
                }
             }
         }
@@ -53,7 +53,7 @@ namespace TortaVo
                     {
                         // Pools whose prefab was null have no pooler, and looking one of them up
                         // by name throws.
-                        returnedObject = pools[i].ferula.GetObject().gameObject;
+                        returnedObject = pools[i].pooler.GetObject().gameObject;
                         returnedObject.transform.position = position;
                         returnedObject.transform.rotation = rotation;
                         returnedObject.SetActive(true);

@@ -87,15 +87,12 @@ namespace TortaVo
             int count = PlayerPrefs.GetInt("SequinSave" + index.ToString() + "Counter");
             string colors = PlayerPrefs.GetString("SequinSave" + index.ToString() + "ColorsLeft");
 
-            PaintedData data = new PaintedData(colors, count);
-
-            return data;
+            return new PaintedData(colors, count);
         }
 
         public SequinParameters LoadParameters(int index)
         {
-            SequinParameters save = JsonUtility.FromJson<SequinParameters>(PlayerPrefs.GetString("SequinSaveParameters" + index.ToString()));
-            return save;
+            return JsonUtility.FromJson<SequinParameters>(PlayerPrefs.GetString("SequinSaveParameters" + index.ToString()));
         }
 
         /// <summary>
@@ -152,7 +149,7 @@ namespace TortaVo
             if (!string.IsNullOrEmpty(check))
             {
                 int[] indexArray = JSONHelper.FromJson<int>(PlayerPrefs.GetString("IndexList"));
-                _galleryIndexList = indexArray.OfType<int>().ToList();
+                _galleryIndexList = indexArray.ToList();
             }
             else
             {
@@ -175,21 +172,19 @@ namespace TortaVo
                 {
                     if (!string.IsNullOrEmpty(PlayerPrefs.GetString("SequinSaveParameters" + i.ToString())))
                     {
-                        SequinParameters temp = JsonUtility.FromJson<SequinParameters>(PlayerPrefs.GetString("SequinSaveParameters" + i.ToString()));
+                        SequinParameters save = JsonUtility.FromJson<SequinParameters>(PlayerPrefs.GetString("SequinSaveParameters" + i.ToString()));
                         // Dictionary.Add throws on a duplicate key, which relies on the index list
                         // holding no repeats.
-                        cellsCount.Add(i, temp.cellsToDraw);
+                        cellsCount.Add(i, save.cellsToDraw);
 
                         paintedCounters.Add(i, PlayerPrefs.GetInt("SequinSave" + i.ToString() + "Counter"));
                     }
                 }
 
-                GalleryParameters res = new GalleryParameters(
+                return new GalleryParameters(
                 paintedCounters,
                 cellsCount
                 );
-
-                return res;
             }
             return new GalleryParameters();
         }
@@ -206,12 +201,10 @@ namespace TortaVo
             int empty = PlayerPrefs.GetInt("SequinSaveEmpty", 0);
             int locked = PlayerPrefs.GetInt("SequinSaveLocked", 0);
 
-            GallerySizeParameters par = new GallerySizeParameters(
+            return new GallerySizeParameters(
             empty,
             locked
             );
-
-            return par;
         }
 
         public void SaveUIData(UISettingsData data)
@@ -225,12 +218,10 @@ namespace TortaVo
             int hints = PlayerPrefs.GetInt("SequinSaveHints", 0);
             int sound = PlayerPrefs.GetInt("SequinSaveSound", 0);
 
-            UISettingsData data = new UISettingsData(
+            return new UISettingsData(
                 hints,
                 sound
                 );
-
-            return data;
         }
 
         public void SaveGameProgressData(GameProgressData data)
@@ -240,13 +231,11 @@ namespace TortaVo
 
         public GameProgressData LoadGameProgressData()
         {
-            int data = PlayerPrefs.GetInt("SequinSavePicturesCreated", 0);
+            int picturesCreated = PlayerPrefs.GetInt("SequinSavePicturesCreated", 0);
 
-            GameProgressData parameters = new GameProgressData(
-                data
+            return new GameProgressData(
+                picturesCreated
                 );
-
-            return parameters;
         }
 
         /// <summary>

@@ -24,9 +24,9 @@ namespace TortaVo
         public int emptyCount;
         public int lockedCellsCount;
 
-        public GallerySizeParameters(int empt, int locked)
+        public GallerySizeParameters(int empty, int locked)
         {
-            this.emptyCount = empt;
+            this.emptyCount = empty;
             this.lockedCellsCount = locked;
         }
     }

@@ -60,7 +60,7 @@ namespace TortaVo
         private void _loadGallery()
         {
             // A null index list is treated as no saves, so every slot becomes Empty.
-            List<int> list = GameManager.instance.GetIndexList() ?? new List<int>();
+            List<int> indexList = GameManager.instance.GetIndexList() ?? new List<int>();
 
             // The slot index is the list position, so preview file names, index list entries and
             // parameter arrays must stay in GalleryItems order.
@@ -68,7 +68,7 @@ namespace TortaVo
             {
                 SequinGalleryCell cell = GalleryItems[i].GetComponent<SequinGalleryCell>();
 
-                if (list.Contains(i))
+                if (indexList.Contains(i))
                 {
                     cell.DeleteButton.SetActive(true);
                     // Unequal counts mean the picture is unfinished; equal counts, including 0 and
@@ -112,9 +112,8 @@ namespace TortaVo
                 // dimensions.
                 Texture2D texture = new Texture2D(1, 1);
                 texture.LoadImage(bytes);
-                Sprite sprite = Sprite.Create(texture, new Rect(new Vector2(0.0f, 0.0f), new Vector2(texture.width, texture.height)),
+                return Sprite.Create(texture, new Rect(new Vector2(0.0f, 0.0f), new Vector2(texture.width, texture.height)),
                     new Vector2(0.5f, 0.5f));
-                return sprite;
             }
             else
             {

@@ -81,8 +81,8 @@ namespace TortaVo
 
         private void MakeToast(string message)
         {
-            var t = NGUITools.AddChild(toastContainer, toastPrefab);
-            t.GetComponent<Toast>().SetText(message);
+            var toast = NGUITools.AddChild(toastContainer, toastPrefab);
+            toast.GetComponent<Toast>().SetText(message);
         }
     }
 }
