@@ -256,20 +256,20 @@ namespace TortaVo
             // A drag that starts over an NGUI element tagged 2D_UI does not pan.
             if (Physics.Raycast(ray, out hit, 1000f) && hit.collider.tag == "2D_UI") return;
 
-            Vector2 touchPosition = Input.GetTouch(0).deltaPosition;
+            Vector2 touchDelta = Input.GetTouch(0).deltaPosition;
 
-            Vector3 oldTrans = mainCamera.transform.position;
-            mainCamera.transform.Translate(-touchPosition.x * CameraSpeed * Time.deltaTime, -touchPosition.y * CameraSpeed * Time.deltaTime, 0);
+            Vector3 oldPosition = mainCamera.transform.position;
+            mainCamera.transform.Translate(-touchDelta.x * CameraSpeed * Time.deltaTime, -touchDelta.y * CameraSpeed * Time.deltaTime, 0);
 
             // Each axis that would leave the limits is put back to its old value. The other axis
             // still moves, so the camera slides along the edge.
             if (mainCamera.transform.position.x > _rightEdge || mainCamera.transform.position.x < _leftEdge)
             {
-                mainCamera.transform.position = new Vector3(oldTrans.x, mainCamera.transform.position.y, mainCamera.transform.position.z);
+                mainCamera.transform.position = new Vector3(oldPosition.x, mainCamera.transform.position.y, mainCamera.transform.position.z);
             }
             if (mainCamera.transform.position.y > _topEdge || mainCamera.transform.position.y < _bottomEdge)
             {
-                mainCamera.transform.position = new Vector3(mainCamera.transform.position.x, oldTrans.y, mainCamera.transform.position.z);
+                mainCamera.transform.position = new Vector3(mainCamera.transform.position.x, oldPosition.y, mainCamera.transform.position.z);
             }
         }
     }

@@ -119,7 +119,7 @@ namespace TortaVo
 			_coordBlockWidth = _coordSpriteWidth / BlockCountX;
 
 			// Converts pixels to local units: 100 px strips at 100 pixels per unit give 1 unit.
-			float scale = (float)fixedBlockHeight / HorizontalSprites[0].size.y;
+			float scale = fixedBlockHeight / HorizontalSprites[0].size.y;
 			if (sequin)
 			{
 				for (var i = 0; i < BlockCountY; i++)
@@ -177,7 +177,7 @@ namespace TortaVo
 			yield return null;
 		}
 
-		public SpriteRenderer[] Cut(GameObject[] sprites, ref Transform _sortingObject, bool sequin, GameObject grid,
+		public SpriteRenderer[] Cut(GameObject[] sprites, ref Transform sortingObject, bool sequin, GameObject grid,
 			int fixedBlockWidth, int fixedBlockHeight, ref int BlockCountX, ref int BlockCountY)
 		{
 			fixedHeight = fixedBlockHeight * BlockCountY;
@@ -208,7 +208,7 @@ namespace TortaVo
 				Graphics.CopyTexture(emptyTexture, newTex);
 				HorizontalSprites[i].sprite = Sprite.Create(newTex, new Rect(0f, 0f, fixedWidth, fixedBlockHeight), new Vector2(0.5f, 0.5f), 100f);
 				HorizontalSprites[i].sprite.texture.Apply();
-				HorizontalSprites[i].gameObject.transform.parent = _sortingObject;
+				HorizontalSprites[i].gameObject.transform.parent = sortingObject;
 				var col = sprites[i].GetComponent<BoxCollider>();
 				if (sequin)
 				{
@@ -230,7 +230,7 @@ namespace TortaVo
 			_coordSpriteWidth = HorizontalSprites[0].size.x;
 			_coordBlockWidth = _coordSpriteWidth / BlockCountX;
 
-			float a = (float) fixedBlockHeight / HorizontalSprites[0].size.y;
+			float scale = fixedBlockHeight / HorizontalSprites[0].size.y;
 			if (sequin)
 			{
 				for (var i = 0; i < BlockCountY; i++)
@@ -238,14 +238,14 @@ namespace TortaVo
 					if (i % 2 == 0)
 					{
 						HorizontalSprites[i].transform.localPosition =
-							new Vector3(0f, -(float) fixedBlockHeight * i / a / 2,
+							new Vector3(0f, -(float) fixedBlockHeight * i / scale / 2,
 								1f);
 					}
 					else
 					{
 						HorizontalSprites[i].transform.localPosition =
-							new Vector3(fixedBlockWidth / 2 / a,
-								-(float) fixedBlockHeight * i / a / 2,
+							new Vector3(fixedBlockWidth / 2 / scale,
+								-(float) fixedBlockHeight * i / scale / 2,
 								1f);
 					}
 				}
@@ -254,11 +254,11 @@ namespace TortaVo
 			{
 				for (var i = 0; i < BlockCountY; i++)
 				{
-					HorizontalSprites[i].transform.localPosition = new Vector3(0f, -(float)fixedBlockHeight * i / a, 1f);
+					HorizontalSprites[i].transform.localPosition = new Vector3(0f, -(float)fixedBlockHeight * i / scale, 1f);
 				}
 			}
-			_sortingObject.position = new Vector3(0f, _coordSpriteHeight * (BlockCountY / 2));
-			_topLeftPoint = _sortingObject.transform.position - new Vector3(_coordSpriteWidth / 2, -(_coordSpriteHeight),
+			sortingObject.position = new Vector3(0f, _coordSpriteHeight * (BlockCountY / 2));
+			_topLeftPoint = sortingObject.transform.position - new Vector3(_coordSpriteWidth / 2, -(_coordSpriteHeight),
 				                -0.5f);
 
 			if (sequin)

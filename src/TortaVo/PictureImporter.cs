@@ -183,7 +183,7 @@ namespace TortaVo
         private float _rightEdge;
         private float _topEdge;
         private float _bottomEdge;
-        private bool _isShowing;
+        private bool _areLabelsShown;
 
         /// <summary>
         /// List of changed rows for save
@@ -298,7 +298,7 @@ namespace TortaVo
             _cutter = new Cutter();
 
             //Spawn Sprites
-            _currentGrid = Instantiate( GridPrefab, Spawner ) as GameObject;
+            _currentGrid = Instantiate( GridPrefab, Spawner );
             // Cutting runs before BlockCountX is reduced for sequin mode. The cutter receives the
             // full count, and the parser and painters use the count minus one. ImportFromSave
             // restores the same relation by passing x + 1.
@@ -360,10 +360,10 @@ namespace TortaVo
             #endregion
 
             remainingLoad = 1f - GameManager.instance.ProgressBarValue;
-            // aaa is one tenth of the row count, so progress is reported and a frame yielded at most
-            // ten times. With 45 rows, aaa = 4 and this happens at rows 4, 8, 12 and so on to 40.
-            // With fewer than 10 rows aaa is 0 and the yield happens on every row.
-            int aaa = _sprites.Length / 10;
+            // rowsPerStep is one tenth of the row count, so progress is reported and a frame yielded
+            // at most ten times. With 45 rows, rowsPerStep = 4 and this happens at rows 4, 8, 12 and
+            // so on to 40. With fewer than 10 rows rowsPerStep is 0 and the yield happens on every row.
+            int rowsPerStep = _sprites.Length / 10;
             int counter=1;
 
             //Rendering sprites
@@ -375,7 +375,7 @@ namespace TortaVo
                     // Row i of _sprites paints matrix row Length-1-i, because the sprites and the
                     // matrix rows run in opposite vertical order.
                     _sprites[i].GetComponent<SpriteCell>().PaintSprite(_parser, FixedBlockWidth, Mask, ref _parser.PictureInfoMatrix[_sprites.Length - 1 - i], Paint, BlockCountX);
-                    if (i >= aaa * counter && counter <= 10)
+                    if (i >= rowsPerStep * counter && counter <= 10)
                     {
                         if (OnLoadPart != null)
                             OnLoadPart(remainingLoad / 10f);
@@ -389,7 +389,7 @@ namespace TortaVo
                 for (int i = 0; i < _sprites.Length; i++)
                 {
                     _sprites[i].GetComponent<SpriteCell>().PaintSpriteOnSettings(FixedBlockWidth, Mask, _parser.PictureInfoMatrix[_sprites.Length - 1 - i], _parser, BlockCountX);
-                    if (i >= aaa * counter && counter <= 10)
+                    if (i >= rowsPerStep * counter && counter <= 10)
                     {
                         if (OnLoadPart != null)
                             OnLoadPart(remainingLoad / 10f);
@@ -411,14 +411,14 @@ namespace TortaVo
             Debug.Log(GameManager.instance.CellsToDraw);
             Debug.Log(GameManager.instance.PaintedCounter);
 
-            float hntTime = GameManager.instance.GetHintTime();
+            float hintTime = GameManager.instance.GetHintTime();
 
             // A nonzero stored hint time means a hint was running when the game was left, so it
             // resumes with the time already elapsed.
-            if (hntTime != 0)
+            if (hintTime != 0)
             {
                 //hint
-                _setStateToHint(hntTime);
+                _setStateToHint(hintTime);
                 if (OnHintSet != null)
                     OnHintSet();
             }
@@ -439,7 +439,7 @@ namespace TortaVo
             BlockCountY = y;
             sequin = seq;
 
-            _currentGrid = Instantiate(GridPrefab, Spawner) as GameObject;
+            _currentGrid = Instantiate(GridPrefab, Spawner);
 
             _spriteObjects = new GameObject[BlockCountY];
             for (int i = 0; i < BlockCountY; i++)
@@ -518,14 +518,14 @@ namespace TortaVo
             else
             {
                 remainingLoad = 1f - GameManager.instance.ProgressBarValue;
-                int aaa = _sprites.Length / 10;
+                int rowsPerStep = _sprites.Length / 10;
                 int counter = 1;
 
                 for (int i = 0; i < _sprites.Length; i++)
                 {
 
                     _sprites[i].GetComponent<SpriteCell>().PaintLoadedSprite(_parser, FixedBlockWidth, Mask, ref _parser.PictureInfoMatrix[_sprites.Length - 1 - i], Paint, BlockCountX);
-                    if (i >= aaa * counter && counter <= 10)
+                    if (i >= rowsPerStep * counter && counter <= 10)
                     {
                         if (OnLoadPart != null)
                             OnLoadPart(remainingLoad / 10f);
@@ -552,12 +552,12 @@ namespace TortaVo
 
             if (!isWin)
             {
-                float ac = GameManager.instance.GetHintTime();
+                float hintTime = GameManager.instance.GetHintTime();
 
-                if (ac != 0)
+                if (hintTime != 0)
                 {
                     //hint
-                    _setStateToHint(ac);
+                    _setStateToHint(hintTime);
                     if (OnHintSet != null)
                         OnHintSet();
                 }
@@ -576,7 +576,7 @@ namespace TortaVo
         private void _calculateBlockSizes( Texture2D image )
         {
             //Count blocks we need to fill blocks
-            float aspectRatio = ( float ) image.width / ( float ) image.height;            
+            float aspectRatio = ( float ) image.width / image.height;            
 
             if (sequin)
             {
@@ -650,7 +650,7 @@ namespace TortaVo
             _paletteSprites = new GameObject[_palette.Length];
             for ( int i = 0; i < _paletteSprites.Length; i++ )
             {
-                _paletteSprites[i] = Instantiate( PaletteSpritePrefab, PaletteSpawner.transform ) as GameObject;
+                _paletteSprites[i] = Instantiate( PaletteSpritePrefab, PaletteSpawner.transform );
                 _paletteSprites[i].GetComponent<UI2DSprite>().color = _palette[i];
                 _paletteSprites[i].GetComponent<UIDragScrollView>().scrollView = PaletteScrollView;
                 _paletteSprites[i].GetComponent<PaletteSprite>().Color = _palette[i];
@@ -669,12 +669,12 @@ namespace TortaVo
         /// The label text is the one-based color number and stays blank for cells with no color
         /// (-1) or cells already painted. All labels start hidden.
         /// </summary>
-        private IEnumerator SpawnLabels( float val )
+        private IEnumerator SpawnLabels( float loadShare )
         {
             _labels = new GameObject[BlockCountY][];
 
-            int aaa = BlockCountY / 10;
-            float step = val / 10f;
+            int rowsPerStep = BlockCountY / 10;
+            float step = loadShare / 10f;
             int counter = 1;
 
             for ( int i = 0; i < BlockCountY; i++ )
@@ -699,7 +699,7 @@ namespace TortaVo
                         textMesh.text = string.Empty;
                 }
 
-                if (i >= aaa*counter && counter <= 10)
+                if (i >= rowsPerStep*counter && counter <= 10)
                 {
                     if (OnLoadPart != null)
                         OnLoadPart(step);
@@ -720,12 +720,12 @@ namespace TortaVo
             if ( show )
             {
                 LabelsSpawner.transform.position = new Vector3( labelPos.x, labelPos.y, -0.15f );
-                _isShowing = true;
+                _areLabelsShown = true;
             }
             else
             {
                 LabelsSpawner.transform.position = new Vector3( labelPos.x, labelPos.y, -15f );
-                _isShowing = false;
+                _areLabelsShown = false;
             }
         }
 
@@ -776,7 +776,7 @@ namespace TortaVo
         {
             // Pending rows are saved first, because the parser and the list are released below.
             SaveChangedRows();
-            if (_isShowing)
+            if (_areLabelsShown)
                 EnableLabels(false);
             LabelsSpawner.position = new Vector3(0f, 0f, -0.15f);
             _lastTouchTime = 0f;
@@ -883,8 +883,8 @@ namespace TortaVo
         {
             Texture2D result = new Texture2D( targetWidth, targetHeight, source.format, true );
             Color[] rpixels = result.GetPixels( 0 );
-            float incX = (1.0f / (float)targetWidth);
-            float incY = (1.0f / (float)targetHeight);
+            float incX = (1.0f / targetWidth);
+            float incY = (1.0f / targetHeight);
             for ( int px = 0; px < rpixels.Length; px++ )
             {
                 rpixels[px] = source.GetPixelBilinear( incX * ( (float)px % targetWidth ), incY * Mathf.Floor( px / targetWidth ) );
@@ -1031,9 +1031,9 @@ namespace TortaVo
         }
 
         /// <summary>
-        /// Reset hint state and delay timers to default states
+        /// Saves the changed rows at once and resets the autosave timer
         /// </summary>
-        private void _resetHintState()
+        private void _flushChangedRows()
         {
             // Flushes the pending rows immediately and restarts the autosave window.
             SaveChangedRows();
@@ -1092,17 +1092,15 @@ namespace TortaVo
 
         private void OnGameFieldClick()
         {
-            Ray ray;
             RaycastHit hit;
-            RaycastHit ut;
+            RaycastHit uiHit;
             int layerMask = LayerMask.GetMask("Sequin");
-            ray = _lastRay;
 
             // Touches that land on a 2D UI collider are ignored, so palette taps do not paint the
             // field behind them.
-            if (Physics.Raycast(_lastUIRay, out ut, 1000f) && ut.collider.tag == "2D_UI")
+            if (Physics.Raycast(_lastUIRay, out uiHit, 1000f) && uiHit.collider.tag == "2D_UI")
                 return;
-            if (Physics.Raycast(ray, out hit, 1000f, layerMask) && hit.collider.tag == "Sequin")
+            if (Physics.Raycast(_lastRay, out hit, 1000f, layerMask) && hit.collider.tag == "Sequin")
             {
 
                 int spriteIndex = hit.collider.gameObject.GetComponent<SpriteCell>().SpriteIndex;
@@ -1168,14 +1166,14 @@ namespace TortaVo
 
                 // While holding, the path between the previous and current touch positions is
                 // sampled at _swipeSplit (10) points. This lets a fast drag fill every cell it
-                // crosses instead of only the cells under each frame's touch. For example, with dd
-                // = 0.1 the samples run from 0.0 to 0.9 of the way toward the old position.
+                // crosses instead of only the cells under each frame's touch. For example, with
+                // sampleStep = 0.1 the samples run from 0.0 to 0.9 of the way toward the old position.
                 if ( _hold )
                 {
-                    float dd = 1f / ( _swipeSplit );
+                    float sampleStep = 1f / ( _swipeSplit );
                     for ( int i = 0; i < _swipeSplit; i++ )
                     {
-                        RaycastCheck( Vector3.Lerp( Input.GetTouch( 0 ).position, _lastTouchPosition, dd * i ) );
+                        RaycastCheck( Vector3.Lerp( Input.GetTouch( 0 ).position, _lastTouchPosition, sampleStep * i ) );
                     }
                     // RaycastCheck skips the cell stored in _lastTouchedObject, so this only
                     // suppresses repeats within one frame's sweep. Clearing it here lets the same

@@ -31,10 +31,10 @@ namespace TortaVo
 
             // Passed by ref to GetFixedColors, which never writes to it; the empty blocks are
             // counted below, so CellsToDraw is the count of blocks to paint.
-            int counter = 0;
+            int emptyBlockCount = 0;
             if (!saveColors)
             {
-                Color[] fixedColors = GetFixedColors(ref pixels, colorCount, whiteRange, ref counter);
+                Color[] fixedColors = GetFixedColors(ref pixels, colorCount, whiteRange, ref emptyBlockCount);
 
                 bool[] isColorAppear = new bool[colorCount];
                 int appearingColorsCount = 0;
@@ -94,13 +94,13 @@ namespace TortaVo
 
                 Palette = new Color[appearingColorsCount];
 
-                int indexInFixedColors = 0;
+                int paletteIndex = 0;
                 for (int i = 0; i < colorCount; i++)
                 {
                     if (isColorAppear[i])
                     {
-                        Palette[indexInFixedColors] = fixedColors[i];
-                        indexInFixedColors++;
+                        Palette[paletteIndex] = fixedColors[i];
+                        paletteIndex++;
                     }
                 }
 
@@ -149,7 +149,7 @@ namespace TortaVo
                     if (indexOfColor == -1 || Palette.Length == 0)
                     {
                         indexOfColor = -1;
-                        counter++;
+                        emptyBlockCount++;
                         PictureInfoMatrix[i][j] = new BlockInfo(true, indexOfColor);
                     }
                     else
@@ -162,7 +162,7 @@ namespace TortaVo
             }
 
             GameManager.instance.PaintedCounter = 0;
-            GameManager.instance.CellsToDraw = pixels.Length - counter;
+            GameManager.instance.CellsToDraw = pixels.Length - emptyBlockCount;
 
             return PictureInfoMatrix;
         }
@@ -210,15 +210,15 @@ namespace TortaVo
 
             for (int i = 0; i < colorsCount; i++)
             {
-                float colorDistances = maxDistance;
+                float closestGap = maxDistance;
                 int index = 0;
                 for (int j = 0; j < pixels.Length; j++)
                 {
                     float dist = GetDistance(pixels[j], Color.white);
-                    if (Mathf.Abs(dist - ranges[i]) < colorDistances)
+                    if (Mathf.Abs(dist - ranges[i]) < closestGap)
                     {
 
-                        colorDistances = Mathf.Abs(dist - ranges[i]);
+                        closestGap = Mathf.Abs(dist - ranges[i]);
                         index = j;
 
                     }

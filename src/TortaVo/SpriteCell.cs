@@ -111,10 +111,10 @@ namespace TortaVo
 
             // Writes every block without calling Apply for each one, then applies once at the end.
             // Colorize still spends counters and marks blocks as painted.
-            for (int i = 0, blocksCount = horizontalBlockCount; i < blocksCount; i++)
+            for (int i = 0; i < horizontalBlockCount; i++)
             {
-                var a = spriteInfo[i].colorID;
-                if (a >= 0)
+                var colorID = spriteInfo[i].colorID;
+                if (colorID >= 0)
                 {
                     Colorize(i, blockWidth, parser.GetColorByPaletteIndex(spriteInfo[i].colorID), mask, ref spriteInfo[i], true, false);
                 }
@@ -132,10 +132,10 @@ namespace TortaVo
 
             // notSaveData keeps restored blocks from decrementing ColorsLeft or firing the paint
             // events a second time.
-            for (int i = 0, blocksCount = horizontalBlockCount; i < blocksCount; i++)
+            for (int i = 0; i < horizontalBlockCount; i++)
             {
-                var a = spriteInfo[i].colorID;
-                if (a >= 0 && spriteInfo[i].isPainted)
+                var colorID = spriteInfo[i].colorID;
+                if (colorID >= 0 && spriteInfo[i].isPainted)
                 {
                     Colorize(i, blockWidth, parser.GetColorByPaletteIndex(spriteInfo[i].colorID), mask, ref spriteInfo[i], true, true);
                 }
@@ -152,10 +152,10 @@ namespace TortaVo
             height = currentTexture.height;
 
 
-            for (int i = 0, blocksCount = horizontalBlockCount; i < blocksCount; i++)
+            for (int i = 0; i < horizontalBlockCount; i++)
             {
-                var a = spriteInfo[i].colorID;
-                if (a >= 0)
+                var colorID = spriteInfo[i].colorID;
+                if (colorID >= 0)
                 {
                     SetColorToBlock
                         (i, blockWidth, parser.GetColorByPaletteIndex(spriteInfo[i].colorID), mask, false);
@@ -170,10 +170,10 @@ namespace TortaVo
             width = currentTexture.width;
             height = currentTexture.height;
 
-            for (int i = 0, blocksCount = horizontalBlockCount; i < blocksCount; i++)
+            for (int i = 0; i < horizontalBlockCount; i++)
             {
-                var a = spriteInfo[i].colorID;
-                if (a >= 0)
+                var colorID = spriteInfo[i].colorID;
+                if (colorID >= 0)
                 {
                     SetColorToBlock
                         (i, blockWidth, col, mask, false);
@@ -196,14 +196,14 @@ namespace TortaVo
             float ratio = width / localWidth;
             int blocksCount = horizontalBlockCount;
             float cellWidth = blockWidth / ratio;
-            float k = height / ratio;
+            float localHeight = height / ratio;
             Vector3[] result = new Vector3[blocksCount];
             for (int i = 0; i < blocksCount; i++)
             {
                 if (sequin)
                 {
                     result[i] = transform.TransformPoint
-                        (new Vector3(cellWidth * i - localWidth / 2 + cellWidth / 2, -k / 8, -0.35f));
+                        (new Vector3(cellWidth * i - localWidth / 2 + cellWidth / 2, -localHeight / 8, -0.35f));
                 }
                 else
                 {
@@ -222,8 +222,6 @@ namespace TortaVo
         {
             int x = pixelWidth * cell;
             int y = 0;
-            Color alpha = Color.white;
-            alpha.a = 0;
             for (int i = 0; i < pixelWidth; i++)
             {
                 for (int j = 0; j < height; j++)
@@ -265,8 +263,6 @@ namespace TortaVo
             currentTexture = spriteRenderer.sprite.texture;
             int x = pixelWidth * blockNumber;
             int y = 0;
-            Color alpha = Color.white;
-            alpha.a = 0;
             for (int i = 0; i < pixelWidth; i++)
             {
                 for (int j = 0; j < height; j++)
