@@ -14,7 +14,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>The drawing game (jobs 8-17) in the start's "MegaDraw" scene against the draw-server stand-in.</summary>
+    /// <summary>The drawing game in the start's "MegaDraw" scene against the draw-server stand-in.</summary>
     public class MegaDrawTests
     {
         static MainController Mc => MainController.Instance;
@@ -138,7 +138,7 @@ namespace Tests
         // ---- one test per job ----
 
         [Fact]
-        public void Job8_Connect_IdAndPassStored_LabelsFilled_ReconnectsEvery60s()
+        public void Connect_IdAndPassStored_LabelsFilled_ReconnectsEvery60s()
         {
             Start(game: false);
             int id = PlayerPrefs.GetInt("MegaDraw_PlayerID");
@@ -158,7 +158,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job9_PictureSelect_AllTilesLoaded_ChoosingOpensTheGame()
+        public void PictureSelect_AllTilesLoaded_ChoosingOpensTheGame()
         {
             Paint(NewPlayer(), 300, 3, 4);
             Start(game: false);
@@ -178,7 +178,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job10_TileSync_NearbyTilesPolledWithTimes_FullViewPollsAll()
+        public void TileSync_NearbyTilesPolledWithTimes_FullViewPollsAll()
         {
             Start();
             Pinch(1f);
@@ -198,7 +198,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job11_PaintPixel_RightColourPaintsAndSends_WrongColourNothing()
+        public void PaintPixel_RightColourPaintsAndSends_WrongColourNothing()
         {
             Start();
             Pinch(1f);
@@ -229,7 +229,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job12_CameraAndLayers_PinchSwitchesLayers_PanInsideEdges_NumbersNearCentre()
+        public void CameraAndLayers_PinchSwitchesLayers_PanInsideEdges_NumbersNearCentre()
         {
             Paint(NewPlayer(), 31, 60, 60);
             Start();
@@ -276,7 +276,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job13_OtherPlayers_MarkerWithNicknameFlagSkin()
+        public void OtherPlayers_MarkerWithNicknameFlagSkin()
         {
             FirstConnectJSON other = NewPlayer();
             Paint(other, 527, 10, 20);
@@ -293,7 +293,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job14_LeaderBoard_OpenedPaused_RanksShown_Closed()
+        public void LeaderBoard_OpenedPaused_RanksShown_Closed()
         {
             Paint(NewPlayer(), 200, 1, 1);
             Start();
@@ -322,7 +322,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job15_Palette_TutorialChooseDropLongPress_LockedSlots_KeptPerPicture()
+        public void Palette_TutorialChooseDropLongPress_LockedSlots_KeptPerPicture()
         {
             Start();
             PaletteController pc = Mc.paletteController;
@@ -372,7 +372,7 @@ namespace Tests
         [Theory]
         [InlineData(SystemLanguage.Russian, "Нет связи с сервером. Проверьте интернет и попробуйте снова.")]
         [InlineData(SystemLanguage.German, "No connection to the server. Check the internet and try again.")]
-        public void Job16_Message_InSystemLanguage_ObjectShown_GamePaused(SystemLanguage language, string text)
+        public void Message_InSystemLanguage_ObjectShown_GamePaused(SystemLanguage language, string text)
         {
             Application.systemLanguage = language;
             try
@@ -392,7 +392,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job17_PictureData_PaletteByUse_TileColourIndices_PaintAllPixels()
+        public void PictureData_PaletteByUse_TileColourIndices_PaintAllPixels()
         {
             Game.Server();
             Game.Load("MegaDraw");

@@ -7,7 +7,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Shared helpers (jobs 1-7) in the start's "Menu" scene, and the rules they rest on.</summary>
+    /// <summary>Shared helpers in the start's "Menu" scene, and the rules they rest on.</summary>
     public class SharedTests
     {
         static RewardedVideoController Rvc => RewardedVideoController.Instance;
@@ -21,7 +21,7 @@ namespace Tests
         // ---- one test per job ----
 
         [Fact]
-        public void Job1_ShopLock_TooLittleRefused_EnoughBuysForGood()
+        public void ShopLock_TooLittleRefused_EnoughBuysForGood()
         {
             Game.Load("Menu");
             Assert.Equal("3000", Game.Text("CurrencyLabel"));
@@ -41,7 +41,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job2_AdLockNotShown_FreeRewardPaid_VideoRewardRefused()
+        public void AdLockNotShown_FreeRewardPaid_VideoRewardRefused()
         {
             Game.Load("Menu");
             Game.Do("send SkinItem_3_Lock OnClick");
@@ -72,7 +72,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job3_TimeInGameReached_IndicatorShown_ClaimPaysAndMovesOn()
+        public void TimeInGameReached_IndicatorShown_ClaimPaysAndMovesOn()
         {
             Game.Load("Menu");
             Assert.False(Active("AchievementsIndicator"));
@@ -93,7 +93,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job4_HighRating_LightsStarsOpensStoreAndDestroysWindow()
+        public void HighRating_LightsStarsOpensStoreAndDestroysWindow()
         {
             Game.Load("Menu");
             Game.Do("send RateButton OnClick");
@@ -129,7 +129,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job5_FlagWindow_OpenedOnce_Closed_Destroyed()
+        public void FlagWindow_OpenedOnce_Closed_Destroyed()
         {
             Game.Load("Menu");
             Game.Do("send SelectFlagButton OnClick");
@@ -154,7 +154,7 @@ namespace Tests
         [Theory]
         [InlineData("AudioPlayer")]
         [InlineData("SoundPlayer")]
-        public void Job6_SoundPlayer_OneShotLoopsDelayStopMutePitchVolume(string player)
+        public void SoundPlayer_OneShotLoopsDelayStopMutePitchVolume(string player)
         {
             Game.Load("Menu");
             Try(player, "Play_Click");
@@ -187,7 +187,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job7_ClosePopup_PaletteDragStop_LoadLevel_ToastFades()
+        public void ClosePopup_PaletteDragStop_LoadLevel_ToastFades()
         {
             Game.Load("Menu");
             Game.Do("send ClosePopupButton OnClick");

@@ -158,11 +158,11 @@ namespace Tests
         }
     }
 
-    /// <summary>One test per job of the picture maker (jobs 18-27).</summary>
+    /// <summary>One test per job of the picture maker.</summary>
     public class TortaVoJobs
     {
         [Fact]
-        public void Job18_GallerySlotsLoadChooseDelete()
+        public void GallerySlotsLoadChooseDelete()
         {
             Start();
             Colour(4);
@@ -192,7 +192,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job19_PhotoTakenAndSaved()
+        public void PhotoTakenAndSaved()
         {
             Game.Load("TortaVo");
             Game.Do("screen " + Photo);
@@ -226,7 +226,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job20_ImportCutsReducesAndShows()
+        public void ImportCutsReducesAndShows()
         {
             Game.Load("TortaVo");
             Take();
@@ -249,7 +249,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job21_PaintCellsToTheWin()
+        public void PaintCellsToTheWin()
         {
             Start();
             Colour(4);
@@ -277,7 +277,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job22_SaveAutosaveBackAndResume()
+        public void SaveAutosaveBackAndResume()
         {
             Start();
             Assert.Contains("\"blockCountX\":2,\"blockCountY\":3,\"cellsToDraw\":6,\"galleryCellIndex\":0", Pref("SequinSaveParameters0"));
@@ -304,7 +304,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job23_FreeHintLightsCountsDownAndSpendsItsItem()
+        public void FreeHintLightsCountsDownAndSpendsItsItem()
         {
             Start();
             Assert.True(Active("HintReady"));
@@ -333,7 +333,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job24_RankPicturesLeftAndSizeLimit()
+        public void RankPicturesLeftAndSizeLimit()
         {
             Game.Load("TortaVo");
             Assert.Equal(new[] { "", "1", "EmptyStar" }, new[] { Text("RankLabel"), Text("PicturesLeftLabel"), Star(1) });
@@ -350,7 +350,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job25_PinchZoomPanAndLabels()
+        public void PinchZoomPanAndLabels()
         {
             Game.Load("TortaVo");
             Take();
@@ -377,7 +377,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job26_NamedSoundsAndMute()
+        public void NamedSoundsAndMute()
         {
             Game.Load("TortaVo");
             Game.Do("send SoundButton OnClick");
@@ -395,7 +395,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job27_PoolsHandOutGrowAndTakeBack()
+        public void PoolsHandOutGrowAndTakeBack()
         {
             Game.Load("TortaVo");
             Assert.Equal(new[] { 400, 40 }, new[] { Count("NumberLabel", false), Count("EmptySprite", false) });
