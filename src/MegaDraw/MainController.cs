@@ -65,8 +65,6 @@ namespace MegaDraw
         private Ray ray;
         private RaycastHit hit;
 
-        private Vector2 tempVec;
-
         public GameObject spritePrefab;
         public Transform spritesParent;
         public UIGrid spritesGrid;

@@ -30,7 +30,6 @@ namespace MegaDraw
 
         Vector2 sizeBorder;
 
-        int tempInt;
         Vector3 labelPos;
 
         void Start()
